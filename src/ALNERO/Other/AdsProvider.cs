@@ -1,0 +1,101 @@
+using System;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+namespace ALNERO.Other
+{
+    /// <summary>
+    /// Static facade over a single instance. Every static call needs Start to have run first.
+    /// </summary>
+    public class AdsProvider : MonoBehaviour
+    {
+        private static AdsProvider _instance;
+        
+        private InterstitialAd _interstitial;
+        private BannerView _banner;
+        
+        /// <summary>
+        /// Starts at 1, so the first interstitial appears on the fourth loaded call and then on
+        /// every fourth after that.
+        /// </summary>
+        private int _interCounter = 1;
+
+        [SerializeField] private string _admobAppID;
+        [SerializeField] private string _admobInterID;
+        [SerializeField] private string _admobBannerID;
+        
+        private void Start()
+        {
+            _instance = this;
+            
+            var appId = _instance._admobAppID;
+            MobileAds.Initialize(appId);
+
+            PreloadInter();
+
+            DontDestroyOnLoad(gameObject);
+        }
+
+        private void PreloadInter()
+        {
+            var interId = _admobInterID;
+            _interstitial = new InterstitialAd(interId);            
+            var request = new AdRequest.Builder().Build();
+            _interstitial.LoadAd(request);
+
+            // Each preload subscribes to a new ad object, and the handler unsubscribes before
+            // loading the next one.
+            _instance._interstitial.OnAdClosed += _interstitial_OnAdClosed;          
+        }
+
+        public static void ShowBanner()
+        {
+            var bannerId = _instance._admobBannerID;
+            // The banner is only created, with no request loaded here.
+            _instance._banner = new BannerView(bannerId, AdSize.Banner, AdPosition.Bottom);
+        }
+        
+        public static bool IsInterLoaded()
+        {
+            return _instance._interstitial.IsLoaded();
+        }
+        
+        public static void ShowInter(Action<bool> onComplete = null)
+        {
+            if (_instance._interstitial.IsLoaded())
+            {
+                if (_instance._interCounter % 4 == 0)
+                {
+                    _instance._interstitial.Show();
+                }
+                
+                _instance._interCounter++;
+            }
+            else
+            {
+                // A not-loaded call reloads without advancing the counter.
+                _instance.PreloadInter();
+            }
+        }
+
+        private static void _interstitial_OnAdClosed(object sender, EventArgs e)
+        {
+            _instance._interstitial.OnAdClosed -= _interstitial_OnAdClosed;
+            _instance.PreloadInter();
+        }
+        
+        public static bool IsVideoLoaded()
+        {
+            return Advertisement.IsReady();
+        }
+        
+        public static void ShowVideo(Action<ShowResult> onComplete)
+        {
+            var options = new ShowOptions();
+            options.resultCallback = onComplete;
+            // onComplete receives the Unity Ads show result for the rewardedVideo placement.
+            Advertisement.Show("rewardedVideo", options);
+        }
+    }
+}
