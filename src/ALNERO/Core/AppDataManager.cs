@@ -1,4 +1,4 @@
-using ALNERO.Entity.Pickable;
+using static ALNERO.Entity.Pickable;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

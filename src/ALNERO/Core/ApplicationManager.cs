@@ -1,7 +1,7 @@
 using System;
 using ALNERO.Core.Upgrades;
 using ALNERO.Entity;
-using ALNERO.Entity.Pickable;
+using static ALNERO.Entity.Pickable;
 using ALNERO.Other;
 using ALNERO.UI;
 using ALNERO.Utilities;

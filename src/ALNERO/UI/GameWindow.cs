@@ -1,6 +1,6 @@
 using System;
 using ALNERO.Core;
-using ALNERO.Core.Game;
+using static ALNERO.Core.Game;
 using ALNERO.UI.Animated;
 using ALNERO.Utilities;
 using UnityEngine;

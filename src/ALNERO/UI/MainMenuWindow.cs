@@ -130,7 +130,7 @@ namespace ALNERO.UI {
         }
 
         public void ToSettings() {
-            WindowChangeRequest(WindowType.SettingsWindow);
+            WindowChangeRequest(WindowType.SettingsWindow, true);
         }
 
         public void ShowLeaderboard() {

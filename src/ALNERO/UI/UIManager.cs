@@ -2,7 +2,7 @@ using ALNERO.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using ALNERO.Core;
-using ALNERO.Entity.Pickable;
+using static ALNERO.Entity.Pickable;
 using ALNERO.UI.Animated;
 using ALNERO.Core.Upgrades;
 using ALNERO.Other;
