@@ -13,6 +13,7 @@ public class ReflectionProbeController : MonoBehaviour
     void Awake()
     {
         probe = GetComponent<ReflectionProbe>();
+        StartCoroutine(ProcessProbeRendering());
     }
 
     IEnumerator ProcessProbeRendering()

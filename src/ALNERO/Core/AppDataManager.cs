@@ -356,7 +356,7 @@ namespace ALNERO.Core
 
         public void ChangeBalance(int amount)
         {
-            if (amount < 0 && Balance < amount)
+            if (amount < 0 && Balance < -amount)
             {
                 throw new Exception("Not enough balance.");
             }

@@ -58,11 +58,6 @@ namespace ALNERO.Core
             _mobileControlRig.EnableControlRig(_appDataManager.ChosenInputType == InputManager.InputType.Joystick);
 
             _challengeManager = new ChallengeManager(_appDataManager.ChallengeInfo);
-            _challengeManager.SaveRequest += ChallengeManager_SaveRequest;
-            _challengeManager.GoalReached += ChallengeManager_GoalReached;
-            // Subscribing here and again in SubscribeChallengeManager attaches each handler twice,
-            // so each save request and goal event reaches its handler twice.
-            _challengeManager.Save();
 
             _upgradeManager = new UpgradesManager(_appDataManager.GetUpgradeLevels());
             _upgradeManager.Upgraded += UpgradeManager_Upgraded;

@@ -83,7 +83,7 @@ namespace ALNERO.Entity
             ballRB.AddForce(transform.forward * 10f, ForceMode.Impulse);
             
             if(SoundOn) 
-                _audioSource.PlayOneShot(_deathSound);
+                _audioSource.PlayOneShot(_afterDeathSound);
         }
 
         /// <summary>
@@ -209,8 +209,7 @@ namespace ALNERO.Entity
                         1f, 0f, time / 6f).setLoopPingPong(3).setOnComplete(() =>
                     {
                         completedHeads++;
-                        // The swap back happens when the count reaches Length - 1, not Length.
-                        if (completedHeads == _transparentHeadMaterials.Length - 1)
+                        if (completedHeads == _transparentHeadMaterials.Length)
                         {
                             _playerHeadRenderer.materials = _headMaterials;
                         }
@@ -226,7 +225,7 @@ namespace ALNERO.Entity
                     1f, 0f, time / 6f).setLoopPingPong(3).setOnComplete(() =>
                 {
                     completed++;
-                    if (completed == _transparentMaterials.Length - 1)
+                    if (completed == _transparentMaterials.Length)
                     {
                         _playerRenderer.materials = _playerMaterials;
                     }

@@ -127,6 +127,7 @@ namespace ALNERO.Entity
             // state becomes Dead.
             StartCoroutine(ControlLightPulse());
             ResetRagdoll();
+            UpdateEffectsRate(true);
         }
         
         public void Kill()

@@ -77,6 +77,7 @@ namespace ALNERO.Other
 
             _cam.enabled = false;
             _cam.transform.SetParent(null);
+            _enemiesManager.ForceMaxLOD();
 
             RenderTexture rt = new RenderTexture(1024, 1024, 16);
             _cam.targetTexture = rt;

@@ -402,8 +402,8 @@ namespace ALNERO.UI
             {
                 GoogleAnalyticsV4.instance.LogEvent("Currency transaction", "Spend", "Bought skin " + _allSkins[_chosenSkin].Name, 1);
                 _unlockedSkins.Add(_allSkins[_chosenSkin].ID);
-                SkinBought(_allSkins[_chosenSkin].ID, _allSkins[_chosenSkin].Price);
                 _balance -= _allSkins[_chosenSkin].Price;
+                SkinBought(_allSkins[_chosenSkin].ID, _allSkins[_chosenSkin].Price);
 
                 ConfigureInfo();
                 _soundController.PlayNotification();
