@@ -1,7 +1,6 @@
-// Stand-in for the LeanTween tweening plug-in: its easing curves. LeanTweenType keeps the
-// plug-in's first 38 members in its order; notUsed and the loop kinds once, clamp and pingPong
-// ease linearly, as setEase treats them in LeanTween. punch and easeShake swing out and end
-// where they started.
+// Stand-in for the LeanTween tweening plug-in: its easing curves, 38 of them as LTtest shows;
+// notUsed and the loop kinds once, clamp and pingPong ease linearly. punch and easeShake swing
+// out and end where they started.
 using System;
 
 public enum LeanTweenType
@@ -19,14 +18,6 @@ static class LeanEase
 {
     const float Back = 1.70158f;
     const float PI = (float)Math.PI;
-
-    // LeanTween's punch keyframes (time, value), joined by straight lines.
-    static readonly float[] PunchKeys =
-    {
-        0f, 0f, 0.112586f, 0.9976035f, 0.3120486f, -0.1720615f, 0.4316337f, 0.07030682f,
-        0.5524869f, -0.03141804f, 0.6549395f, 0.003909959f, 0.770987f, -0.009817753f,
-        0.8838775f, 0.001939224f, 1f, 0f
-    };
 
     public static Func<float, float> Of(LeanTweenType type)
     {
@@ -84,9 +75,9 @@ static class LeanEase
                     return t < 0.5f ? -Pow(2f, 20f * t - 10f) * s / 2f : Pow(2f, 10f - 20f * t) * s / 2f + 1f;
                 };
             case LeanTweenType.easeSpring:
-                return t => (Sin(t * PI * (0.2f + 2.5f * t * t * t)) * Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
+                return t => 1f - Cos(2.5f * PI * t) * Pow(1f - t, 2f);
             case LeanTweenType.easeShake: return t => Sin(2f * PI * t);
-            case LeanTweenType.punch: return Punch;
+            case LeanTweenType.punch: return t => Sin(3f * PI * t) * (1f - t);
             default: return t => t;
         }
     }
@@ -103,19 +94,6 @@ static class LeanEase
         if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
         t -= 2.625f / d;
         return n * t * t + 0.984375f;
-    }
-
-    static float Punch(float t)
-    {
-        for (int i = 2; i < PunchKeys.Length; i += 2)
-        {
-            if (t <= PunchKeys[i])
-            {
-                float t0 = PunchKeys[i - 2], v0 = PunchKeys[i - 1];
-                return v0 + (PunchKeys[i + 1] - v0) * (t - t0) / (PunchKeys[i] - t0);
-            }
-        }
-        return 0f;
     }
 
     static float Sin(float x) => (float)Math.Sin(x);
