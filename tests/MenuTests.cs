@@ -19,24 +19,9 @@ namespace Tests
 {
     public class MenuTests : GameTest
     {
-        internal static void LaunchNoGift()
-        {
-            PlayerPrefs.SetString("_nextRewardDate", DateTime.Now.AddHours(5).Ticks.ToString());
-            Launch();
-        }
-
         internal static string Balance() => Get<Text>(Find<UIManager>(), "_balanceValue").text;
 
         internal static T Hidden<T>() where T : Component => Find<UIManager>().GetComponentsInChildren<T>(true)[0];
-
-        static void StartRound()
-        {
-            Host.SetMouse(new Vector3(900, 500, 0), true);
-            Host.Run(0.5f);
-            Host.SetMouse(new Vector3(900, 500, 0), false);
-        }
-
-        static Game CurrentGame() => Get<Game>(Find<ApplicationManager>(), "_currentGame");
 
         static void PlayToGameOver(Action beforeDeath = null)
         {
@@ -59,7 +44,7 @@ namespace Tests
         public void GameOverRendersAScreenshotAtBestEnemyDetailAndSavesSubmitsAndShowsTheBestScore()
         {
             PlayerPrefs.SetInt("highScore", 1);
-            LaunchNoGift();
+            LaunchWithoutGift();
             LODSwitcher lod = null;
             PlayToGameOver(() => (lod = Find<LODSwitcher>()).SetBestLodFor(0.02f));
 
@@ -78,7 +63,7 @@ namespace Tests
         [Fact]
         public void GameOverButtonsPayAVideoShareRateAndRestartWithAnInterstitialEveryFourthTime()
         {
-            LaunchNoGift();
+            LaunchWithoutGift();
             PlayToGameOver();
             var over = Find<GameOverSubWindow>();
 
@@ -110,7 +95,7 @@ namespace Tests
         public void AChallengeProgressesCompletesPaysAtTheNextMenuAndCanBeSkippedWithAVideo()
         {
             PlayerPrefs.SetString("_challengeInfo", "2,0,3,10,0,0");
-            LaunchNoGift();
+            LaunchWithoutGift();
             var menu = Find<MainMenuWindow>();
             Assert.Equal("Reach 3 score in one run", Get<Text>(menu, "_challengeDescr").text);
 
@@ -161,7 +146,7 @@ namespace Tests
         public void TheShopBrowsesBuysChoosesSkinsPaysVideosAndSwitchesTabs()
         {
             PlayerPrefs.SetInt("balance", 250);
-            LaunchNoGift();
+            LaunchWithoutGift();
             Find<MainMenuWindow>().ToShop();
             var shop = Find<ShopWindow>();
             shop.Next();
@@ -191,7 +176,7 @@ namespace Tests
         {
             PlayerPrefs.SetInt("balance", 1050);
             PlayerPrefs.SetInt("_cardSpawnLevel", 4);
-            LaunchNoGift();
+            LaunchWithoutGift();
             Find<MainMenuWindow>().ToShop();
             var shop = Find<ShopWindow>();
             shop.ToggleView(false);
@@ -219,7 +204,7 @@ namespace Tests
         [Fact]
         public void SoundAndMusicSwitchesAreSavedAndApplied()
         {
-            LaunchNoGift();
+            LaunchWithoutGift();
             Find<MainMenuWindow>().ToSettings();
             var settings = Find<SettingsWindow>();
             var crowd = Get<AudioSource>(Find<SurroundingSoundsController>(), "_source");
@@ -249,7 +234,7 @@ namespace Tests
             try
             {
                 PlayGamesPlatform.HostSignInFails = true;
-                LaunchNoGift();
+                LaunchWithoutGift();
                 Find<MainMenuWindow>().ShowLeaderboard();
                 Assert.Contains("Cannot show leaderboard: not authenticated", output.ToString());
                 Assert.DoesNotContain("[PlayGames] leaderboards", output.ToString());
@@ -267,7 +252,7 @@ namespace Tests
         [Fact]
         public void BackReturnsToTheMainMenuAndQuitsFromIt()
         {
-            LaunchNoGift();
+            LaunchWithoutGift();
             var menu = Find<MainMenuWindow>();
             menu.ToSettings();
             Find<SettingsWindow>().OnBackPressed();
@@ -286,7 +271,7 @@ namespace Tests
         [Fact]
         public void TheAdsProviderPreloadsShowsEveryFourthInterstitialPlaysVideosAndMakesBanners()
         {
-            LaunchNoGift();
+            LaunchWithoutGift();
             Assert.Equal("example-app-id", MobileAds.HostAppId);
             Assert.True(AdsProvider.IsInterLoaded());
             for (int i = 0; i < 8; i++) AdsProvider.ShowInter();

@@ -18,7 +18,7 @@ namespace Tests
         static ShopWindow OpenShop(int balance)
         {
             PlayerPrefs.SetInt("balance", balance);
-            LaunchNoGift();
+            LaunchWithoutGift();
             Find<MainMenuWindow>().ToShop();
             return Find<ShopWindow>();
         }
@@ -237,7 +237,7 @@ namespace Tests
         [Fact]
         public void EachChallengeSaveAndReachedGoalReachesItsHandlerOnce()
         {
-            LaunchNoGift();
+            LaunchWithoutGift();
             var challenge = Get<ChallengeManager>(Find<ApplicationManager>(), "_challengeManager");
             Assert.Single(Get<Delegate>(challenge, "GoalReached").GetInvocationList());
             Assert.Single(Get<Delegate>(challenge, "SaveRequest").GetInvocationList());

@@ -15,26 +15,7 @@ namespace Tests
 {
     public class RoundRuleTests : GameTest
     {
-        static Game Round => Get<Game>(Find<ApplicationManager>(), "_currentGame");
-
-        static void Open()
-        {
-            PlayerPrefs.SetString("_nextRewardDate", DateTime.Now.AddHours(5).Ticks.ToString());
-            Launch(1f);
-        }
-
         static SecondChanceSubWindow Chance => Find<UIManager>().GetComponentsInChildren<SecondChanceSubWindow>(true)[0];
-
-        static void StartRound()
-        {
-            Host.SetMouse(new Vector3(900, 500, 0), true);
-            Host.RunFrame();
-            Host.SetMouse(new Vector3(900, 500, 0), false);
-            Host.Run(0.5f);
-        }
-
-        static Enemy[] LiveEnemies() => Get<Pool>(Get<EnemiesManager>(Round, "_enemiesManager"), "_basicEnemiesPool")
-            .RequestActiveObjects().Select(o => o.GetComponent<Enemy>()).Where(e => e.State != Unit.UnitState.Dead).ToArray();
 
         static void KillPlayer()
         {
@@ -53,11 +34,11 @@ namespace Tests
         [Fact]
         public void TapAngleWrapsBothWaysPressesOverUiAreIgnoredAndTheStickGivesItsYaw()
         {
-            Open();
+            LaunchWithoutGift();
             Host.PointerOverUI = true;
             Host.SetMouse(new Vector3(900, 500, 0), true);
             Host.Run(0.3f);
-            Assert.Equal(Game.GameState.Ready, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.Ready, CurrentGame().CurrentGameState);
 
             var tap = new InputManager(InputManager.InputType.Tap);
             Assert.Equal(0f, tap.GetInputAngle());
@@ -80,7 +61,7 @@ namespace Tests
         [Fact]
         public void MediumEnemiesComeFrom200StrongFrom600AndCapsRiseWithScore()
         {
-            Open();
+            LaunchWithoutGift();
             var manager = new EnemiesManager(Find<Player>());
             manager.StartSpawning();
             foreach (var (score, medium, strong) in new[] { (199, 0, 0), (200, 1, 0), (599, 1, 0), (600, 1, 1), (999, 1, 1), (1000, 2, 1) })
@@ -114,7 +95,7 @@ namespace Tests
         [Fact]
         public void OverlappingInvulnerabilityEndsWithTheLastTimerAndTheBlinkRestoresOpaqueMaterials()
         {
-            Open();
+            LaunchWithoutGift();
             var p = Find<Player>();
             var body = Get<Renderer>(p, "_playerRenderer");
             var head = Get<Renderer>(p, "_playerHeadRenderer");
@@ -134,7 +115,7 @@ namespace Tests
         [Fact]
         public void FootstepsFollowMoveSpeedOnSpawnAndReviveAndDeathPlaysTheAfterDeathSound()
         {
-            Open();
+            LaunchWithoutGift();
             StartRound();
             var p = Find<Player>();
             foreach (var unit in LiveEnemies().Append<Unit>(p))
@@ -151,16 +132,16 @@ namespace Tests
         [Fact]
         public void SecondChanceEndsTheRoundOnTimeoutSkipOrCancelAndToastsWithoutAnAd()
         {
-            Open();
+            LaunchWithoutGift();
             StartRound();
             KillPlayer();
             Advertisement.HostVideoReady = false;
             Chance.RequestSecondChance();
             Assert.Contains(AndroidNativePopups.HostToasts, t => t.Contains("ad unavailable"));
             Host.Run(1.7f);
-            Assert.Equal(Game.GameState.SecondChance, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.SecondChance, CurrentGame().CurrentGameState);
             Host.Run(0.3f);
-            Assert.Equal(Game.GameState.GameOver, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.GameOver, CurrentGame().CurrentGameState);
 
             foreach (var end in new Action[] { () => { Advertisement.HostResult = ShowResult.Skipped; Chance.RequestSecondChance(); }, () => Chance.Cancel() })
             {
@@ -168,7 +149,7 @@ namespace Tests
                 StartRound();
                 KillPlayer();
                 end();
-                Assert.Equal(Game.GameState.GameOver, Round.CurrentGameState);
+                Assert.Equal(Game.GameState.GameOver, CurrentGame().CurrentGameState);
             }
         }
     }

@@ -14,15 +14,8 @@ namespace Tests
 {
     public class RoundTests : GameTest
     {
-        static Game Round => Get<Game>(Find<ApplicationManager>(), "_currentGame");
         static Player P => Find<Player>();
         static Text Score => Get<Text>(Find<UIManager>().GetComponentsInChildren<GameWindow>(true)[0], "_scoreText");
-
-        static void Open()
-        {
-            PlayerPrefs.SetString("_nextRewardDate", DateTime.Now.AddHours(5).Ticks.ToString());
-            Launch(1f);
-        }
 
         static void Tap(float x, float seconds)
         {
@@ -31,27 +24,24 @@ namespace Tests
             Host.SetMouse(new Vector3(x, 500, 0), false);
         }
 
-        static void StartRound()
+        static void LaunchAndStartRound()
         {
-            Open();
-            Tap(900, 1 / 60f);
-            Host.Run(0.5f);
+            LaunchWithoutGift();
+            StartRound();
         }
 
         static GameObject[] Active(object manager, string pool) => Get<Pool>(manager, pool).RequestActiveObjects();
 
         static Enemy[] Enemies(string pool) =>
-            Active(Get<EnemiesManager>(Round, "_enemiesManager"), pool).Select(o => o.GetComponent<Enemy>()).ToArray();
-
-        static Enemy[] Live => Enemies("_basicEnemiesPool").Where(e => e.State != Unit.UnitState.Dead).ToArray();
+            Active(Get<EnemiesManager>(CurrentGame(), "_enemiesManager"), pool).Select(o => o.GetComponent<Enemy>()).ToArray();
 
         static GameObject Pickup(Pickable.PickableType type) =>
-            Get<Pool[]>(Get<PickablesManager>(Round, "_pickablesManager"), "_pools")[(int)type].RequestActiveObjects()
+            Get<Pool[]>(Get<PickablesManager>(CurrentGame(), "_pickablesManager"), "_pools")[(int)type].RequestActiveObjects()
                 .First(o => o.GetComponent<Collider>().enabled);
 
         static void Hit()
         {
-            Live[0].transform.position = P.transform.position;
+            LiveEnemies()[0].transform.position = P.transform.position;
             Host.Run(0.1f);
         }
 
@@ -61,18 +51,18 @@ namespace Tests
         [Fact]
         public void JoystickChoiceIsSavedShownAndSteersTheRound()
         {
-            Open();
+            LaunchWithoutGift();
             var stick = Find<MobileControlRig>().transform.GetChild(0).gameObject;
             Assert.False(stick.activeSelf);
             CrossPlatformInputManager.SetAxis("Horizontal", -1);
             CrossPlatformInputManager.SetAxis("Vertical", 1);
             Host.Run(0.3f);
-            Assert.Equal(Game.GameState.Ready, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.Ready, CurrentGame().CurrentGameState);
 
             Find<MainMenuWindow>().SetJoystickInput();
             Host.Run(0.5f);
             Assert.True(stick.activeSelf);
-            Assert.Equal(Game.GameState.Playing, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.Playing, CurrentGame().CurrentGameState);
             Assert.Equal(315f, P.transform.rotation.eulerAngles.y, 0.5f);
 
             Relaunch();
@@ -83,16 +73,16 @@ namespace Tests
         [Fact]
         public void FirstTapStartsTheRoundPaysTenAndScoresEachSecond()
         {
-            Open();
+            LaunchWithoutGift();
             var sounds = Find<SurroundingSoundsController>();
             var crowd = Get<AudioSource>(sounds, "_source");
             Assert.True(crowd.isPlaying);
 
             var kills = 0;
-            Round.EnemyDied += () => kills++;
+            CurrentGame().EnemyDied += () => kills++;
             Tap(900, 1 / 60f);
             Host.Run(2.5f);
-            Assert.Equal(Game.GameState.Playing, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.Playing, CurrentGame().CurrentGameState);
             Assert.Contains(Get<AudioSource>(sounds, "_oneShotSource").playedOneShots, c => c.name.StartsWith("whistle"));
             Assert.Equal(10, PlayerPrefs.GetInt("balance", 0));
             Assert.True(Find<GameWindow>().gameObject.activeInHierarchy);
@@ -104,7 +94,7 @@ namespace Tests
         [Fact]
         public void TapsOnTheRightAndLeftHalvesTurnThePlayer()
         {
-            Open();
+            LaunchWithoutGift();
             Tap(900, 0.5f);
             Assert.InRange(P.transform.rotation.eulerAngles.y, 90f, 101f);
             Tap(100, 1f);
@@ -115,7 +105,7 @@ namespace Tests
         [Fact]
         public void EnemiesSpawnAroundThePlayerAndADisqualifiedOneScoresAndReturnsToItsPool()
         {
-            StartRound();
+            LaunchAndStartRound();
             var basics = Enemies("_basicEnemiesPool");
             Assert.InRange(basics.Length, 1, 4);
             Assert.All(basics, e => Assert.InRange(Vector3.Distance(e.transform.position, P.transform.position), 13.5f, 16.5f));
@@ -136,8 +126,8 @@ namespace Tests
         [Fact]
         public void EnemiesNearbyFillTheComboAndKillsCountTimesARisingMultiplier()
         {
-            StartRound();
-            var near = Live[0];
+            LaunchAndStartRound();
+            var near = LiveEnemies()[0];
             near.transform.position = P.transform.position + new Vector3(2, 0, 0);
             var ui = Find<UIManager>();
             var combo = ui.GetComponentsInChildren<Text>(true).First(t => t.name == "Multiplier");
@@ -147,7 +137,7 @@ namespace Tests
             Assert.True(Get<AudioSource>(Find<SurroundingSoundsController>(), "_source").isPlaying);
 
             var score = int.Parse(Score.text);
-            Live.First(e => e != near).transform.position = near.transform.position;
+            LiveEnemies().First(e => e != near).transform.position = near.transform.position;
             Host.Run(0.05f);
             Assert.Equal(score + 10 + 20, int.Parse(Score.text));
             Assert.Equal("x3", combo.text);
@@ -159,7 +149,7 @@ namespace Tests
         [Fact]
         public void PickupsPayCoinsClearEnemiesAndFarOnesReturnToTheirPool()
         {
-            StartRound();
+            LaunchAndStartRound();
             Host.Run(2.6f);
             Pickup(Pickable.PickableType.Bonus).transform.position = P.transform.position;
             Host.Run(0.1f);
@@ -181,7 +171,7 @@ namespace Tests
         [Fact]
         public void HitsCostHeartsWithBlinkingAndTheLastOneKills()
         {
-            StartRound();
+            LaunchAndStartRound();
             Hit();
             Host.Run(0.3f);
             Assert.Equal(new[] { true, true, false }, Hearts);
@@ -204,17 +194,17 @@ namespace Tests
         [Fact]
         public void AFinishedVideoRevivesThePlayerAfterTheFirstDeath()
         {
-            StartRound();
+            LaunchAndStartRound();
             Hit(); Host.Run(2.1f); Hit(); Host.Run(2.1f); Hit();
             var chance = Find<UIManager>().GetComponentsInChildren<SecondChanceSubWindow>(true)[0];
             Assert.True(chance.gameObject.activeInHierarchy);
-            Assert.Equal(Game.GameState.SecondChance, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.SecondChance, CurrentGame().CurrentGameState);
 
             Host.Run(1f);
             chance.RequestSecondChance();
             var score = int.Parse(Score.text);
             Tap(900, 1f);
-            Assert.Equal(Game.GameState.Playing, Round.CurrentGameState);
+            Assert.Equal(Game.GameState.Playing, CurrentGame().CurrentGameState);
             Assert.Equal(Unit.UnitState.Healthy, P.State);
             Assert.False(P.Vulnerable);
             Assert.Equal(new[] { true, true, true }, Hearts);

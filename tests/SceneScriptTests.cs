@@ -20,12 +20,6 @@ namespace Tests
 {
     public class SceneScriptTests : GameTest
     {
-        static void LaunchWithoutGift()
-        {
-            PlayerPrefs.SetString("_nextRewardDate", DateTime.Now.AddHours(5).Ticks.ToString());
-            Launch();
-        }
-
         static void Near(Vector3 expected, Vector3 actual)
         {
             Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
