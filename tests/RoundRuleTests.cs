@@ -74,6 +74,26 @@ namespace Tests
         }
 
         [Fact]
+        public void APoolGrowsByItsStepWhenEmptyAndTakesBackAnObjectOnce()
+        {
+            var container = new GameObject("Container").transform;
+            var pool = new Pool(Host.Prefab(() => new GameObject("Item")), 1, container, true, 2);
+            var first = pool.Get();
+            var second = pool.Get();
+            Assert.Equal(3, container.childCount);
+            Assert.True(first.activeSelf && second.activeSelf);
+
+            pool.Return(first);
+            pool.Return(first);
+            Assert.False(first.activeSelf);
+            Assert.Equal(new[] { second }, pool.RequestActiveObjects());
+            Assert.NotSame(pool.Get(), first);
+            Assert.Same(first, pool.Get());
+            Assert.NotSame(first, pool.Get());
+            Assert.Equal(5, container.childCount);
+        }
+
+        [Fact]
         public void CollidingUnitsKickAndTakeTheStateOfTheirHpThreshold()
         {
             Enemy medium = null, strong = null;

@@ -43,18 +43,23 @@ public static class LeanTween
             from.b + (to.b - from.b) * e, from.a + (to.a - from.a) * e)));
     }
 
+    // A tween of a Vector3 read by get when it starts and written by set each frame.
+    static LTDescr vector(GameObject gameObject, Func<Vector3> get, Action<Vector3> set, Vector3 to, float time)
+    {
+        Vector3 from = default(Vector3);
+        return add(gameObject, gameObject, time, () => from = get(), e => set(from + (to - from) * e));
+    }
+
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         Transform t = gameObject.transform;
-        Vector3 from = default(Vector3);
-        return add(gameObject, gameObject, time, () => from = t.position, e => t.position = from + (to - from) * e);
+        return vector(gameObject, () => t.position, v => t.position = v, to, time);
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
         Transform t = gameObject.transform;
-        Vector3 from = default(Vector3);
-        return add(gameObject, gameObject, time, () => from = t.localPosition, e => t.localPosition = from + (to - from) * e);
+        return vector(gameObject, () => t.localPosition, v => t.localPosition = v, to, time);
     }
 
     public static LTDescr moveZ(GameObject gameObject, float to, float time)
@@ -71,8 +76,7 @@ public static class LeanTween
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
         Transform t = gameObject.transform;
-        Vector3 from = default(Vector3);
-        return add(gameObject, gameObject, time, () => from = t.localScale, e => t.localScale = from + (to - from) * e);
+        return vector(gameObject, () => t.localScale, v => t.localScale = v, to, time);
     }
 
     public static LTDescr rotateZ(GameObject gameObject, float to, float time)
