@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         [NonSerialized] public readonly List<AudioClip> playedOneShots = new List<AudioClip>();
 
@@ -37,11 +35,8 @@ namespace UnityEngine
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { _ikPosWeight[(int)goal] = value; }
         public float GetIKPositionWeight(AvatarIKGoal goal) { return _ikPosWeight[(int)goal]; }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { _ikPos[(int)goal] = goalPosition; }
-        public Vector3 GetIKPosition(AvatarIKGoal goal) { return _ikPos[(int)goal]; }
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) { _ikRotWeight[(int)goal] = value; }
-        public float GetIKRotationWeight(AvatarIKGoal goal) { return _ikRotWeight[(int)goal]; }
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { _ikRot[(int)goal] = goalRotation; }
-        public Quaternion GetIKRotation(AvatarIKGoal goal) { return _ikRot[(int)goal]; }
     }
 
     public class ParticleSystem : Component
@@ -77,27 +72,12 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public Material() { }
-        public Material(Material source) { color = source.color; name = source.name; }
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
         public Material[] materials { get; set; } = new Material[0];
-
-        public Material material
-        {
-            get
-            {
-                if (materials.Length == 0) materials = new[] { new Material() };
-                return materials[0];
-            }
-            set
-            {
-                if (materials.Length == 0) materials = new[] { value };
-                else { var m = (Material[])materials.Clone(); m[0] = value; materials = m; }
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }

@@ -228,7 +228,6 @@ namespace UnityEngine
     public struct Mathf
     {
         public const float Deg2Rad = (float)(Math.PI / 180.0);
-        public const float Rad2Deg = (float)(180.0 / Math.PI);
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }

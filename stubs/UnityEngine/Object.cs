@@ -156,7 +156,7 @@ namespace UnityEngine
             var go = new GameObject(type.ToString());
             if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
             else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
-            go.AddComponent<MeshRenderer>().material = new Material();
+            go.AddComponent<MeshRenderer>().materials = new[] { new Material() };
             return go;
         }
 
