@@ -15,6 +15,9 @@ namespace Example
         /// <summary>Skin ids in the order of ShopWindow's table (and of the shop's models).</summary>
         public static readonly int[] SkinIds = { 1, 2, 5, 4, 9, 3, 10, 7, 8, 6 };
 
+        /// <summary>Root motion of the footballers' run clip, in units a second; MoveSpeed scales it.</summary>
+        const float RunSpeed = 5f;
+
         public static void Register()
         {
             foreach (var id in SkinIds)
@@ -56,7 +59,7 @@ namespace Example
             capsule.height = 2f;
             capsule.center = new Vector3(0, 1, 0);
             go.AddComponent<Rigidbody>();
-            go.AddComponent<Animator>();
+            Host.SetRootSpeed(go.AddComponent<Animator>(), RunSpeed);
             go.AddComponent<AudioSource>();
             var unit = go.AddComponent<T>();
             bones = Bones("Body", go, false);

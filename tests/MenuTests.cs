@@ -23,20 +23,11 @@ namespace Tests
 
         internal static T Hidden<T>() where T : Component => Find<UIManager>().GetComponentsInChildren<T>(true)[0];
 
-        static void PlayToGameOver(Action beforeDeath = null)
+        static void PlayToGameOver(Action beforeScreenshot = null)
         {
             StartRound();
-            Host.Run(1.5f);
-            beforeDeath?.Invoke();
-            var player = Find<Player>();
-            Set(player, "_hp", 1);
-            var enemies = Get<Pool>(Get<EnemiesManager>(CurrentGame(), "_enemiesManager"), "_basicEnemiesPool");
-            for (int i = 0; i < 60 && player.State != Unit.UnitState.Dead; i++)
-            {
-                foreach (var enemy in enemies.RequestActiveObjects())
-                    if (enemy.GetComponent<Enemy>().State != Unit.UnitState.Dead) enemy.transform.position = player.transform.position;
-                Host.RunFrame();
-            }
+            KillPlayer();
+            beforeScreenshot?.Invoke();
             Host.Run(2.5f);
         }
 
@@ -67,8 +58,9 @@ namespace Tests
             PlayToGameOver();
             var over = Find<GameOverSubWindow>();
 
+            var balance = int.Parse(Balance());
             over.WatchVidForCoins(50);
-            Assert.Equal("60", Balance());
+            Assert.Equal((balance + 50).ToString(), Balance());
             Assert.False(Get<GameObject>(over, "_addCoinsButton").activeSelf);
             over.Share();
             var share = Assert.Single(NativeShare.HostShares);
@@ -102,7 +94,7 @@ namespace Tests
             StartRound();
             Host.Run(2.5f);
             Assert.Equal(0f, Get<RectTransform>(Find<GameWindow>(), "_challengeCompleteMessage").anchoredPosition.x);
-            Assert.Equal("2,0,3,10,3,1", PlayerPrefs.GetString("_challengeInfo", ""));
+            Assert.Matches("^2,0,3,10,[0-9]+,1$", PlayerPrefs.GetString("_challengeInfo", ""));
 
             Relaunch();
             Assert.Equal("20", Balance());
@@ -223,6 +215,8 @@ namespace Tests
             Assert.False(Find<Player>().SoundOn);
             Assert.False(Camera.main.GetComponent<AudioSource>().enabled);
             Assert.Equal("sound_off", Get<Image>(Hidden<SettingsWindow>(), "_soundIcon").sprite.name);
+            StartRound();
+            Assert.False(Camera.main.GetComponent<AudioSource>().isPlaying);
         }
 
         [Fact]

@@ -17,16 +17,6 @@ namespace Tests
     {
         static SecondChanceSubWindow Chance => Find<UIManager>().GetComponentsInChildren<SecondChanceSubWindow>(true)[0];
 
-        static void KillPlayer()
-        {
-            for (int i = 0; i < 3; i++)
-            {
-                if (i > 0) Host.Run(2f);
-                LiveEnemies()[0].transform.position = Find<Player>().transform.position;
-                Host.Run(0.1f);
-            }
-        }
-
         static int Count(EnemiesManager manager, string pool) => Get<Pool>(manager, pool).RequestActiveObjects().Length;
 
         static float[] Rates(Unit unit) => Get<ParticleSystem[]>(unit, "_footStepParticles").Select(s => s.emission.rate.constant).ToArray();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ALNERO.Core;
 using ALNERO.Entity;
@@ -37,12 +38,23 @@ namespace Tests
 
         static GameObject Pickup(Pickable.PickableType type) =>
             Get<Pool[]>(Get<PickablesManager>(CurrentGame(), "_pickablesManager"), "_pools")[(int)type].RequestActiveObjects()
-                .First(o => o.GetComponent<Collider>().enabled);
+                .FirstOrDefault(o => o.GetComponent<Collider>().enabled);
+
+        /// <summary>
+        /// Waits for a pickup of that type and puts it where the player runs.
+        /// </summary>
+        static void Take(Pickable.PickableType type)
+        {
+            RunUntil(() => Pickup(type) != null, 25f);
+            Pickup(type).transform.position = P.transform.position;
+            Host.Run(0.1f);
+        }
 
         static void Hit()
         {
-            LiveEnemies()[0].transform.position = P.transform.position;
-            Host.Run(0.1f);
+            var p = P;
+            var hp = p.HP;
+            RunUntil(() => p.HP < hp, 15f);
         }
 
         static bool[] Hearts => Enumerable.Range(0, 3)
@@ -103,67 +115,61 @@ namespace Tests
         }
 
         [Fact]
-        public void EnemiesSpawnAroundThePlayerAndADisqualifiedOneScoresAndReturnsToItsPool()
+        public void EnemiesSpawnAroundThePlayerRunAtHimAndADisqualifiedOneScoresAndReturnsToItsPool()
         {
-            LaunchAndStartRound();
+            LaunchWithoutGift();
+            Tap(900, 1 / 60f);
             var basics = Enemies("_basicEnemiesPool");
-            Assert.InRange(basics.Length, 1, 4);
+            Assert.InRange(basics.Length, 1, 2);
             Assert.All(basics, e => Assert.InRange(Vector3.Distance(e.transform.position, P.transform.position), 13.5f, 16.5f));
             Assert.Empty(Enemies("_mediumEnemiesPool"));
 
-            var score = int.Parse(Score.text);
-            basics[0].transform.position = P.transform.position;
-            Host.Run(0.1f);
-            Assert.Equal(Unit.UnitState.Dead, basics[0].State);
+            var enemy = basics[0];
+            var score = 0;
+            RunUntil(() => { if (enemy.State == Unit.UnitState.Dead) return true; score = int.Parse(Score.text); return false; }, 5f);
+            Assert.InRange(Vector3.Distance(enemy.transform.position, P.transform.position), 0f, 2f);
             Assert.Equal(score + 10, int.Parse(Score.text));
             Assert.Contains(Score.GetComponentsInChildren<Text>(), t => t.text == "+10");
-            Host.Run(2.8f);
-            Assert.True(basics[0].gameObject.activeSelf);
+            Host.Run(2.9f);
+            Assert.True(enemy.gameObject.activeSelf);
             Host.Run(0.2f);
-            Assert.False(basics[0].gameObject.activeSelf);
+            Assert.False(enemy.gameObject.activeSelf);
         }
 
         [Fact]
         public void EnemiesNearbyFillTheComboAndKillsCountTimesARisingMultiplier()
         {
             LaunchAndStartRound();
-            var near = LiveEnemies()[0];
-            near.transform.position = P.transform.position + new Vector3(2, 0, 0);
-            var ui = Find<UIManager>();
-            var combo = ui.GetComponentsInChildren<Text>(true).First(t => t.name == "Multiplier");
+            var combo = Find<UIManager>().GetComponentsInChildren<Text>(true).First(t => t.name == "Multiplier");
             Assert.False(combo.gameObject.activeInHierarchy);
-            Host.Run(4.5f);
-            Assert.True(combo.gameObject.activeInHierarchy);
+            RunUntil(() => combo.gameObject.activeInHierarchy, 20f);
             Assert.True(Get<AudioSource>(Find<SurroundingSoundsController>(), "_source").isPlaying);
 
-            var score = int.Parse(Score.text);
-            LiveEnemies().First(e => e != near).transform.position = near.transform.position;
-            Host.Run(0.05f);
-            Assert.Equal(score + 10 + 20, int.Parse(Score.text));
+            var kills = new List<int>();
+            CurrentGame().ScoreChangedDelta += d => { if (d > 1) kills.Add(d); };
+            RunUntil(() => kills.Count >= 2, 10f);
+            Assert.Equal(new[] { 10, 20 }, kills);
             Assert.Equal("x3", combo.text);
 
-            Host.Run(6.1f);
-            Assert.False(combo.gameObject.activeInHierarchy);
+            RunUntil(() => !combo.gameObject.activeInHierarchy, 15f);
         }
 
         [Fact]
-        public void PickupsPayCoinsClearEnemiesAndFarOnesReturnToTheirPool()
+        public void PickupsAheadAreTakenPayCoinsClearEnemiesAndFarOnesReturnToTheirPool()
         {
+            PlayerPrefs.SetInt("_cardSpawnLevel", 5);
             LaunchAndStartRound();
-            Host.Run(2.6f);
-            Pickup(Pickable.PickableType.Bonus).transform.position = P.transform.position;
-            Host.Run(0.1f);
-            Assert.Equal(15, PlayerPrefs.GetInt("balance", 0));
+            // Competitors run through a protected player, so the round lasts until the card.
+            P.MakeInvulnerable(19f);
+            RunUntil(() => PlayerPrefs.GetInt("balance", 0) == 15, 8f);
 
-            Host.Run(3f);
+            RunUntil(() => Pickup(Pickable.PickableType.Bonus) != null, 4f);
             var far = Pickup(Pickable.PickableType.Bonus);
             far.transform.position = P.transform.position + new Vector3(0, 0, 30);
             Host.RunFrame();
             Assert.False(far.activeSelf);
 
-            Host.Run(19f);
-            Pickup(Pickable.PickableType.Card).transform.position = P.transform.position;
-            Host.Run(0.1f);
+            Take(Pickable.PickableType.Card);
             Assert.All(Enemies("_basicEnemiesPool"), e => Assert.Equal(Unit.UnitState.Dead, e.State));
             Assert.True(Get<Image>(Find<UIManager>(), "_highlightImg").color.a > 0.5f);
         }
@@ -180,9 +186,7 @@ namespace Tests
             Host.Run(1.8f);
             Assert.True(P.Vulnerable);
 
-            Hit();
-            Host.Run(2.1f);
-            Hit();
+            KillPlayer();
             Host.Run(0.6f);
             Assert.Equal(Unit.UnitState.Dead, P.State);
             Assert.True(Get<GameObject>(P, "_ragdollContainer").activeSelf);
@@ -195,7 +199,7 @@ namespace Tests
         public void AFinishedVideoRevivesThePlayerAfterTheFirstDeath()
         {
             LaunchAndStartRound();
-            Hit(); Host.Run(2.1f); Hit(); Host.Run(2.1f); Hit();
+            KillPlayer();
             var chance = Find<UIManager>().GetComponentsInChildren<SecondChanceSubWindow>(true)[0];
             Assert.True(chance.gameObject.activeInHierarchy);
             Assert.Equal(Game.GameState.SecondChance, CurrentGame().CurrentGameState);

@@ -52,8 +52,9 @@ namespace Tests
             LaunchWithoutGift();
             var player = Find<Player>().transform;
             var map = Find<EndlessLevelManager>().transform;
-            player.position = new Vector3(83, 0, -57);
-            Host.Run(1f);
+            Host.Run(20f);
+            var at = player.position;
+            Assert.True(at.z > 90f);
 
             Vector3 sum = Vector3.zero;
             bool under = false;
@@ -62,11 +63,11 @@ namespace Tests
                 var p = map.GetChild(i).position;
                 sum += p;
                 Assert.Equal(-1.3f, p.y, 3);
-                under |= Math.Abs(p.x - 83) <= 5 && Math.Abs(p.z + 57) <= 5;
+                under |= Math.Abs(p.x - at.x) <= 5 && Math.Abs(p.z - at.z) <= 5;
             }
             Assert.True(under);
-            Assert.InRange(sum.x / 25 - 83, -10f, 10f);
-            Assert.InRange(sum.z / 25 + 57, -10f, 10f);
+            Assert.InRange(sum.x / 25 - at.x, -10f, 10f);
+            Assert.InRange(sum.z / 25 - at.z, -10f, 10f);
         }
 
         [Fact]
@@ -74,12 +75,14 @@ namespace Tests
         {
             LaunchWithoutGift();
             var rig = Find<FollowWithOffset>();
+            var player = Find<Player>().transform;
             rig.Offset = new Vector3(1, 2, -3);
-            Find<Player>().transform.position = new Vector3(30, 0, -20);
-            Host.Run(0.1f);
+            Host.Run(2f);
 
-            Near(new Vector3(31, 2, -23), rig.transform.position);
-            Near(new Vector3(31, 14, -32), Camera.main.transform.position);
+            // It follows on physics steps, so it trails the running player by two frames at most.
+            Assert.True(player.position.z > 8f);
+            Assert.InRange(Vector3.Distance(player.position + rig.Offset, rig.transform.position), 0f, 0.2f);
+            Near(rig.transform.position + new Vector3(0, 12, -9), Camera.main.transform.position);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): audio, animator, particles, renderers, camera,
 // textures, sprites and the immediate-mode GUI label. They keep their settings and record what a
-// person would see or hear; nothing is rendered, animated or played.
+// person would see or hear; nothing is rendered, animated or played. An enabled Animator on an
+// active object stands for its run clip's root motion: each frame it moves the object along its
+// forward by speed x root speed x Time.deltaTime (the root speed is set by the host, 0 by default).
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +17,8 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         [NonSerialized] public readonly List<AudioClip> playedOneShots = new List<AudioClip>();
 
-        public void Play() { isPlaying = true; }
+        // A disabled source plays nothing, as in Unity.
+        public void Play() { if (enabled) isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { playedOneShots.Add(clip); }
     }
@@ -25,6 +28,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed { get; set; } = 1f;
+        internal float rootSpeed;
         [NonSerialized] readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
         readonly Vector3[] _ikPos = new Vector3[4];
         readonly Quaternion[] _ikRot = { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };

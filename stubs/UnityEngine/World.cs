@@ -507,6 +507,7 @@ namespace UnityEngine
             CoroutinePass(false);
             try { Host.RaiseTicked(); }
             catch (Exception e) { LogException(e); }
+            RootMotionPass();
             Pass("LateUpdate");
             AnimatorIKPass();
             labels.Clear();
@@ -539,6 +540,17 @@ namespace UnityEngine
         {
             foreach (var mb in behaviours.ToArray())
                 if (mb.isActiveAndEnabled && mb.started) Send(mb, message);
+        }
+
+        static void RootMotionPass()
+        {
+            foreach (var go in objects.ToArray())
+            {
+                if (go.destroyed || !go.activeInHierarchy) continue;
+                foreach (var c in go.components)
+                    if (c is Animator a && a.enabled && !a.destroyed && a.rootSpeed != 0)
+                        go._transform.position += go._transform.forward * (a.speed * a.rootSpeed * deltaTime);
+            }
         }
 
         static void AnimatorIKPass()
