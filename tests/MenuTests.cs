@@ -166,17 +166,21 @@ namespace Tests
         [Fact]
         public void AnUpgradeIsChargedSavedAppliedToTheRoundAndShowsItsTopLevel()
         {
-            PlayerPrefs.SetInt("balance", 1050);
+            PlayerPrefs.SetInt("balance", 1150);
             PlayerPrefs.SetInt("_cardSpawnLevel", 4);
+            PlayerPrefs.SetInt("_bootsValue", 2);
+            PlayerPrefs.SetInt("_invulnSpawnLevel", 2);
             LaunchWithoutGift();
             Find<MainMenuWindow>().ToShop();
             var shop = Find<ShopWindow>();
             shop.ToggleView(false);
 
-            shop.UpgradeSpeed(false);
             shop.UpgradeShield(true);
             shop.UpgradeCard();
-            Assert.Equal("50", Balance());
+            shop.UpgradeSpeed(false);
+            Assert.Equal("150", Balance());
+            Assert.False(Get<GameObject>(shop, "_upgradesNotificationIcon").activeSelf);
+            Assert.False(Get<GameObject>(Hidden<MainMenuWindow>(), "_shopNotificationIcon").activeSelf);
             Assert.Equal("2 / 5", Get<Text>(shop, "_speedSpawnRate").text);
             Assert.Equal("200", Get<Text>(shop, "_speedSpawnUpgradePrice").text);
             Assert.Equal("5 / 5", Get<Text>(shop, "_cardSpawnRate").text);

@@ -204,8 +204,11 @@ namespace Tests
             Assert.True(chance.gameObject.activeInHierarchy);
             Assert.Equal(Game.GameState.SecondChance, CurrentGame().CurrentGameState);
 
-            Host.Run(1f);
+            var balance = PlayerPrefs.GetInt("balance", 0);
+            var seconds = 0;
+            CurrentGame().SecondSurvived += () => seconds++;
             chance.RequestSecondChance();
+            Assert.Equal(balance, PlayerPrefs.GetInt("balance", 0));
             var score = int.Parse(Score.text);
             Tap(900, 1f);
             Assert.Equal(Game.GameState.Playing, CurrentGame().CurrentGameState);
@@ -216,6 +219,8 @@ namespace Tests
             Assert.Equal(60f, Camera.main.fieldOfView, 0.1f);
             Assert.Same(P.transform, Find<FollowWithOffset>().Target);
             Assert.InRange(P.transform.rotation.eulerAngles.y, 150f, 290f);
+            Host.Run(2.5f);
+            Assert.Equal(4, seconds);
         }
     }
 }

@@ -153,8 +153,8 @@ namespace ALNERO.Core
         {
             var upgradePrice = _upgradeManager.GetNextUpgradePriceByPickable(pickableType, isValue);
             _appDataManager.ChangeBalance(-upgradePrice);
-            _uiManager.OnBalanceChanged(_appDataManager.Balance);
             _upgradeManager.IncreaseIfPossible(pickableType, isValue);
+            _uiManager.OnBalanceChanged(_appDataManager.Balance);
         }
 
         /// <summary>

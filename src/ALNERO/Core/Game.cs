@@ -123,6 +123,7 @@ namespace ALNERO.Core
 		private static int _launches = 0;
 
 		private IEnumerator _inputListenRoutine;
+		private IEnumerator _scoreTimerRoutine;
 		private float _speedBoostTime;
 		private float _invulnTime;
 		#endregion
@@ -182,7 +183,8 @@ namespace ALNERO.Core
         }
 
 		/// <summary>
-		/// Runs from Game_GameStateChanged each time the state is set to Playing.
+		/// Runs from Game_GameStateChanged when the round is first set to Playing; a revival after
+		/// a second chance does not run it again.
 		/// </summary>
 		private void StartGame()
 		{
@@ -197,7 +199,8 @@ namespace ALNERO.Core
 			_enemiesManager.StartSpawning();
 			_pickablesManager.StartSpawning();
 
-			_player.StartCoroutine(ScoreTimer());
+			_scoreTimerRoutine = ScoreTimer();
+			_player.StartCoroutine(_scoreTimerRoutine);
 
 			if (!_music.isPlaying)
 			{
@@ -316,7 +319,9 @@ namespace ALNERO.Core
 
 				_player.InitStats();
 				_player.OnSpawned();
-				_player.StartCoroutine(ScoreTimer());
+				_player.StopCoroutine(_scoreTimerRoutine);
+				_scoreTimerRoutine = ScoreTimer();
+				_player.StartCoroutine(_scoreTimerRoutine);
 				_player.StartCoroutine(HandleInputForPlayer());
 
 				// Death pointed the camera follow at PlayerFollowObject; this points it back at
@@ -362,7 +367,8 @@ namespace ALNERO.Core
 			{
 				case GameState.Playing:
 					_globalSoundController.PlayWhistle();
-					StartGame();
+					if (!_secondChanceGiven)
+						StartGame();
 					break;
 				case GameState.SecondChance:
 					_player.StartCoroutine(SecondChanceTimer());

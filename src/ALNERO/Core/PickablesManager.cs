@@ -31,8 +31,6 @@ namespace ALNERO.Core
 		/// Seconds a picked up object stays so its effect and sound can play.
 		/// </summary>
 		private float _pickedUpDespawnDelay = 1f;
-
-		private bool _spawning;
 		#endregion
 
 		#region Functions
@@ -65,16 +63,11 @@ namespace ALNERO.Core
 		}
 
 		/// <summary>
-		/// The spawn loop runs on the player's MonoBehaviour until the player dies. A call while it
-		/// runs does nothing, so a restart after a second chance does not double it.
+		/// The spawn loop runs on the player's MonoBehaviour until the player dies.
 		/// </summary>
 		public override void StartSpawning()
 		{
-			if (!_spawning)
-			{
-				_spawning = true;
-				_targetPlayer.StartCoroutine(HandlePickablesSpawn());
-			}
+			_targetPlayer.StartCoroutine(HandlePickablesSpawn());
 		}
 
 		private IEnumerator HandlePickablesSpawn()
@@ -94,8 +87,6 @@ namespace ALNERO.Core
 					}
 				}
 			}
-
-			_spawning = false;
 		}
 
 		/// <summary>
