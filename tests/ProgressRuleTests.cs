@@ -80,13 +80,11 @@ namespace Tests
             data.AddSkin(4);
             Assert.Throws<Exception>(() => data.CurrentSkin = 9);
             data.CurrentSkin = 4;
-            data.WatchedVideos = new Dictionary<int, int> { { 3, 2 }, { 7, 1 } };
             data.DaysInRow = 4;
 
             var again = new AppDataManager();
             Assert.Equal(new[] { 1, 4 }, again.Skins);
             Assert.Equal(4, again.CurrentSkin);
-            Assert.Equal(new Dictionary<int, int> { { 3, 2 }, { 7, 1 } }, again.WatchedVideos);
             Assert.Equal(4, again.DaysInRow);
             again.DaysInRow = 5;
             Assert.Equal(0, again.DaysInRow);

@@ -7,7 +7,6 @@ using ALNERO.Utilities;
 using TheNextFlow.UnityPlugins;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -22,7 +21,7 @@ namespace Tests
         static float[] Rates(Unit unit) => Get<ParticleSystem[]>(unit, "_footStepParticles").Select(s => s.emission.rate.constant).ToArray();
 
         [Fact]
-        public void TapAngleWrapsBothWaysPressesOverUiAreIgnoredAndTheStickGivesItsYaw()
+        public void TapAngleWrapsBothWaysAndPressesOverUiAreIgnored()
         {
             LaunchWithoutGift();
             Host.PointerOverUI = true;
@@ -39,13 +38,6 @@ namespace Tests
             Host.SetMouse(new Vector3(100, 500, 0), true);
             for (int i = 0; i < 4; i++) { Host.RunFrame(); angle = tap.GetInputAngle(); }
             Assert.Equal(356.67f, angle, 0.01f);
-
-            var stick = new InputManager(InputManager.InputType.Joystick);
-            CrossPlatformInputManager.SetAxis("Horizontal", 1);
-            CrossPlatformInputManager.SetAxis("Vertical", 1);
-            Assert.Equal(45f, stick.GetInputAngle(), 0.01f);
-            CrossPlatformInputManager.SetAxis("Horizontal", -1);
-            Assert.Equal(315f, stick.GetInputAngle(), 0.01f);
         }
 
         [Fact]

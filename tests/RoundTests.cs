@@ -155,11 +155,11 @@ namespace Tests
         }
 
         [Fact]
-        public void PickupsAheadAreTakenPayCoinsClearEnemiesAndFarOnesReturnToTheirPool()
+        public void PickupsAheadAreTakenEachWithItsEffectAndFarOnesReturnToTheirPool()
         {
             PlayerPrefs.SetInt("_cardSpawnLevel", 5);
             LaunchAndStartRound();
-            // Competitors run through a protected player, so the round lasts until the card.
+            // Competitors run through a protected player, so the round lasts until the penalty line.
             P.MakeInvulnerable(19f);
             RunUntil(() => PlayerPrefs.GetInt("balance", 0) == 15, 8f);
 
@@ -169,9 +169,25 @@ namespace Tests
             Host.RunFrame();
             Assert.False(far.activeSelf);
 
+            Take(Pickable.PickableType.Boots);
+            Assert.Equal(2f, P.MoveSpeed);
+            Host.Run(3f);
+            Assert.Equal(1f, P.MoveSpeed);
+
+            Take(Pickable.PickableType.Invulnerability);
+            var aura = Get<ParticleSystem>(P, "_blueAura");
+            Assert.True(aura.isPlaying);
+            Host.Run(3f);
+            Assert.False(aura.isPlaying);
+
             Take(Pickable.PickableType.Card);
             Assert.All(Enemies("_basicEnemiesPool"), e => Assert.Equal(Unit.UnitState.Dead, e.State));
             Assert.True(Get<Image>(Find<UIManager>(), "_highlightImg").color.a > 0.5f);
+
+            RunUntil(() => Pickup(Pickable.PickableType.PenaltyLine) != null, 5f);
+            var hp = P.HP;
+            Take(Pickable.PickableType.PenaltyLine);
+            Assert.Equal(hp - 1, P.HP);
         }
 
         [Fact]

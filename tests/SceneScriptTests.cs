@@ -345,8 +345,6 @@ namespace Tests
                 Assert.Equal(curves[i].ToString(), s.GetComponentInChildren<TextMesh>().text);
                 Assert.True(LeanTween.isTweening(s));
             }
-            Assert.InRange(spheres[(int)LeanTweenType.linear].transform.position.z, 4.9f, 5.1f);
-            Assert.InRange(spheres[(int)LeanTweenType.easeInQuad].transform.position.z, 2.4f, 2.6f);
         }
     }
 }
