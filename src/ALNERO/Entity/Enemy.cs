@@ -55,7 +55,7 @@ namespace ALNERO.Entity
 
         public override void HandleImpact(Unit other, Collision collision)
         {
-            if (other.State != UnitState.Dead && _ikController != null)
+            if (other.State != UnitState.Dead)
             {
                 _ikController.Kick(other.transform);
             }
@@ -67,10 +67,7 @@ namespace ALNERO.Entity
         {
             base.Die(collisionPos);
 
-            if (_ikController != null)
-            {
-                _ikController.OnDied();
-            }
+            _ikController.OnDied();
         }
     }
 }
