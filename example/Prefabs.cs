@@ -56,7 +56,6 @@ namespace Example
         {
             var capsule = go.AddComponent<CapsuleCollider>();
             capsule.radius = 0.5f;
-            capsule.height = 2f;
             capsule.center = new Vector3(0, 1, 0);
             go.AddComponent<Rigidbody>();
             Host.SetRootSpeed(go.AddComponent<Animator>(), RunSpeed);

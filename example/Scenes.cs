@@ -38,7 +38,7 @@ namespace Example
             cam.tag = "MainCamera";
             cam.transform.localRotation = Quaternion.Euler(50, 0, 0);
             cam.AddComponent<Camera>().fieldOfView = 60;
-            cam.AddComponent<AudioSource>().clip = Clip("music");
+            cam.AddComponent<AudioSource>();
             var spawns = Go("SpawnPositions", rig);
             spawns.tag = "SpawnPositionsContainer";
             for (int i = 0; i < SpawnPoints; i++)

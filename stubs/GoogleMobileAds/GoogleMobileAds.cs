@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads (AdMob) plug-in: an interstitial is loaded once LoadAd is
-// called (unless the host sets HostNoFill); Show prints it, unloads it and raises OnAdClosed at
-// once, as a viewer closing it. A banner is only recorded. Host state resets on Host.WorldReset.
+// called; Show prints it, unloads it and raises OnAdClosed at once, as a viewer closing it. A
+// banner is only recorded. Host state resets on Host.WorldReset.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,11 +14,10 @@ namespace GoogleMobileAds.Api
 
         static MobileAds()
         {
-            Host.WorldReset += () => { HostAppId = null; HostNoFill = false; shown.Clear(); banners.Clear(); };
+            Host.WorldReset += () => { HostAppId = null; shown.Clear(); banners.Clear(); };
         }
 
         public static string HostAppId { get; private set; }
-        public static bool HostNoFill { get; set; }
         public static IReadOnlyList<string> HostShownInterstitials => shown;
         public static IReadOnlyList<string> HostBanners => banners;
 
@@ -72,7 +71,7 @@ namespace GoogleMobileAds.Api
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { loaded = !MobileAds.HostNoFill; }
+        public void LoadAd(AdRequest request) { loaded = true; }
 
         public bool IsLoaded() => loaded;
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         [NonSerialized] public readonly List<AudioClip> playedOneShots = new List<AudioClip>();
@@ -23,24 +22,22 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { playedOneShots.Add(clip); }
     }
 
-    public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
+    public enum AvatarIKGoal { LeftHand = 2, RightHand = 3 }
 
     public class Animator : Behaviour
     {
         public float speed { get; set; } = 1f;
         internal float rootSpeed;
         [NonSerialized] readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
-        readonly Vector3[] _ikPos = new Vector3[4];
-        readonly Quaternion[] _ikRot = { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };
-        readonly float[] _ikPosWeight = new float[4], _ikRotWeight = new float[4];
+        readonly float[] _ikPosWeight = new float[4];
 
         public void SetInteger(string name, int value) { _ints[name] = value; }
         public int GetInteger(string name) { return _ints.TryGetValue(name, out var v) ? v : 0; }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { _ikPosWeight[(int)goal] = value; }
         public float GetIKPositionWeight(AvatarIKGoal goal) { return _ikPosWeight[(int)goal]; }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { _ikPos[(int)goal] = goalPosition; }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { _ikRotWeight[(int)goal] = value; }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { _ikRot[(int)goal] = goalRotation; }
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
     }
 
     public class ParticleSystem : Component
@@ -68,7 +65,6 @@ namespace UnityEngine
         {
             public float constant { get; set; }
             public MinMaxCurve(float constant) { this.constant = constant; }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
     }
 
@@ -106,7 +102,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        public Color backgroundColor { get; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public RenderTexture targetTexture { get; set; }
 
         public static Camera main
@@ -164,8 +160,6 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) : base(width, height) { }
 
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-
         // Copies from RenderTexture.active (nothing when it is null).
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -188,12 +182,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { texture = texture };
         }
     }
 

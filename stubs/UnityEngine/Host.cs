@@ -87,11 +87,5 @@ namespace UnityEngine
 
         // The root motion of the animator's run clip, in units a second at speed 1.
         public static void SetRootSpeed(Animator animator, float unitsPerSecond) { animator.rootSpeed = unitsPerSecond; }
-
-        public static void SetScreen(int width, int height)
-        {
-            Screen._width = width;
-            Screen._height = height;
-        }
     }
 }

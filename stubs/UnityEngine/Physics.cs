@@ -21,11 +21,10 @@ namespace UnityEngine
         internal override Vector3 LocalCenter { get { return center; } }
     }
 
-    // Taken as a sphere of the capsule's radius around its centre; the height is ignored.
+    // Taken as a sphere of the capsule's radius around its centre.
     public class CapsuleCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
         public Vector3 center { get; set; }
         internal override float LocalRadius { get { return radius; } }
         internal override Vector3 LocalCenter { get { return center; } }
@@ -34,28 +33,20 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationZ = 64, FreezePosition = 14
     }
 
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Impulse = 1 }
 
-    // Records the forces it is given; the stand-in moves no body.
+    // Records the forces AddForce is given; the stand-in moves no body.
     public class Rigidbody : Component
     {
         public RigidbodyConstraints constraints { get; set; }
         [NonSerialized] public readonly List<(Vector3 force, ForceMode mode)> addedForces = new List<(Vector3, ForceMode)>();
-        [NonSerialized] public readonly List<(float force, Vector3 position, float radius, float upwardsModifier, ForceMode mode)> addedExplosionForces
-            = new List<(float, Vector3, float, float, ForceMode)>();
 
         public void AddForce(Vector3 force, ForceMode mode) { addedForces.Add((force, mode)); }
 
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
-        {
-            addedExplosionForces.Add((explosionForce, explosionPosition, explosionRadius, upwardsModifier, mode));
-        }
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode) { }
     }
 
     public struct ContactPoint
@@ -84,24 +75,13 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public struct LayerMask
     {
         public static int NameToLayer(string layerName)
         {
-            switch (layerName)
-            {
-                case "Default": return 0;
-                case "TransparentFX": return 1;
-                case "Ignore Raycast": return 2;
-                case "Water": return 4;
-                case "UI": return 5;
-                case "Player": return 8;
-                default: return -1;
-            }
+            return layerName == "Player" ? 8 : -1;
         }
     }
 
@@ -219,7 +199,7 @@ namespace UnityEngine
                 best = t;
                 found = true;
                 var p = ray.origin + ray.direction * t;
-                hitInfo = new RaycastHit { point = p, normal = (p - s.center).normalized, distance = t, collider = s.collider };
+                hitInfo = new RaycastHit { point = p, normal = (p - s.center).normalized };
             }
             return found;
         }

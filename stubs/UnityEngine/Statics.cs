@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public static int width { get { return _width; } }
         public static int height { get { return _height; } }
-        public static bool fullScreen { get { return _fullScreen; } set { _fullScreen = value; } }
+        public static bool fullScreen { get { return _fullScreen; } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
