@@ -21,7 +21,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int readyFrame;
         internal double resumeAt;
@@ -209,7 +208,6 @@ namespace UnityEngine
                 return null;
             }
             var co = new Coroutine { owner = mb, root = routine };
-            co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
             return co;
@@ -229,26 +227,15 @@ namespace UnityEngine
 
         static void Step(Coroutine co)
         {
-            while (!co.done)
-            {
-                var top = co.stack.Peek();
-                bool moved;
-                try { moved = top.MoveNext(); }
-                catch (Exception e) { LogException(e); co.done = true; return; }
-                if (co.done) return;
-                if (!moved)
-                {
-                    co.stack.Pop();
-                    if (co.stack.Count == 0) co.done = true;
-                    continue;
-                }
-                var y = top.Current;
-                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.wait = y;
-                co.readyFrame = frameCount + 1;
-                if (y is WaitForSeconds w) co.resumeAt = time + w.seconds;
-                return;
-            }
+            bool moved;
+            try { moved = co.root.MoveNext(); }
+            catch (Exception e) { LogException(e); co.done = true; return; }
+            if (co.done) return;
+            if (!moved) { co.done = true; return; }
+            var y = co.root.Current;
+            co.wait = y;
+            co.readyFrame = frameCount + 1;
+            if (y is WaitForSeconds w) co.resumeAt = time + w.seconds;
         }
 
         static bool Ready(Coroutine co, bool endOfFrame)
@@ -256,8 +243,6 @@ namespace UnityEngine
             if (co.wait is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame || frameCount < co.readyFrame) return false;
             if (co.wait is WaitForSeconds) return time >= co.resumeAt - 1e-6;
-            if (co.wait is Coroutine other) return other.done;
-            if (co.wait is AsyncOperation op) return op.isDone;
             return true;
         }
 
@@ -339,8 +324,8 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (NotSerialized(f)) continue;
-                    if (engine) f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
-                    else if (IsSerializedField(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
+                    if (engine) f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                    else if (IsSerializedField(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
             }
         }
@@ -353,49 +338,23 @@ namespace UnityEngine
 
         static bool IsSerializableType(Type t)
         {
-            if (typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && IsSerializableType(t.GetElementType());
-            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(t.GetGenericArguments()[0]);
-            if (IsEngineType(t)) return t.IsValueType;
-            if (t.IsAbstract || t.IsInterface || (t.Namespace ?? "").StartsWith("System", StringComparison.Ordinal)) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false);
+            return IsEngineType(t) && t.IsValueType;
         }
 
         static bool NotSerialized(FieldInfo f) { return f.IsDefined(typeof(NonSerializedAttribute), false); }
 
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+        static object CopyValue(object v, Dictionary<Object, Object> map)
         {
-            if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var c) ? c : o;
-            var t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string) return v;
-            if (v is Array arr)
+            if (v is Array arr && arr.Rank == 1)
             {
-                if (arr.Rank != 1) return v;
-                var copy = Array.CreateInstance(t.GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
+                var copy = Array.CreateInstance(v.GetType().GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
                 return copy;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var list = (IList)Activator.CreateInstance(t);
-                foreach (var item in (IList)v) list.Add(CopyValue(item, map, depth + 1));
-                return list;
-            }
-            if (IsEngineType(t) || depth > 10 || !IsSerializableType(t)) return v;
-            object n = t.IsValueType ? Activator.CreateInstance(t) : CreateInstance(t);
-            for (var bt = t; bt != null && bt != typeof(object) && bt != typeof(ValueType); bt = bt.BaseType)
-                foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (IsSerializedField(f)) f.SetValue(n, CopyValue(f.GetValue(v), map, depth + 1));
-            return n;
-        }
-
-        static object CreateInstance(Type t)
-        {
-            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true)
-                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            return v;
         }
 
         // ---- destruction ----
