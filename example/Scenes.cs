@@ -18,7 +18,6 @@ namespace Example
         public const float SpawnDistance = 15f;
 
         /// <summary>Objects of the last built "main" that are inactive at times (Find* skips them).</summary>
-        public static GameOverScreenshotRenderer ScreenshotRenderer { get; private set; }
         public static ShopViewController ShopView { get; private set; }
 
         /// <summary>Call after Host.Reset, then Host.LoadScene("splash").</summary>
@@ -49,10 +48,9 @@ namespace Example
 
             var shot = Go("GameOverScreenshotRenderer");
             var shotCam = Add<Camera>("ScreenshotCamera", shot);
-            shotCam.enabled = false;
             var shotCanvas = Ui("Canvas", shot);
-            ScreenshotRenderer = Set(shot.AddComponent<GameOverScreenshotRenderer>(), "_cam", shotCam,
-                "_highScore", Label("HighScore", shotCanvas, "0"), "_score", Label("Score", shotCanvas, "0"));
+            Set(shot.AddComponent<GameOverScreenshotRenderer>(), "_cam", shotCam,
+                "_highScore", Label("HighScore", shotCanvas), "_score", Label("Score", shotCanvas));
 
             var sounds = Go("SurroundingSounds");
             Set(sounds.AddComponent<SurroundingSoundsController>(),
@@ -114,27 +112,22 @@ namespace Example
         {
             var w = Win<GameWindow>("GameWindow", ui, true);
             var go = w.gameObject;
-            var message = Ui("ChallengeComplete", go);
-            Label("Text", message, "CHALLENGE COMPLETE");
-            var rect = message.GetComponent<RectTransform>();
+            var rect = Ui("ChallengeComplete", go).GetComponent<RectTransform>();
             rect.anchoredPosition = new Vector2(1200, 0);
 
             var game = Win<GameSubWindow>("GameSubWindow", go, false);
             var combo = Ui("Combo", game.gameObject, false);
             Set(game, "_hearts", new[] { Ui<Image>("Heart0", game.gameObject), Ui<Image>("Heart1", game.gameObject), Ui<Image>("Heart2", game.gameObject) },
-                "_frame", Clear(Ui<Image>("Frame", game.gameObject)), "_comboUIContainer", combo,
-                "_comboMultiplierText", Label("Multiplier", combo, "x1"), "_damagedColor", new Color(1, 0, 0, 1),
+                "_frame", Ui<Image>("Frame", game.gameObject), "_comboUIContainer", combo,
+                "_comboMultiplierText", Label("Multiplier", combo), "_damagedColor", new Color(1, 0, 0, 1),
                 "_comboFrameColors", new[] { new Color(1, 0.8f, 0, 0.2f), new Color(1, 0.8f, 0, 1) },
                 "_comboMultiplierTextColor", new Color(1, 0.8f, 0, 1));
 
             var chance = Win<SecondChanceSubWindow>("SecondChanceSubWindow", go, false);
-            Btn("Continue", chance.gameObject);
-            Btn("Cancel", chance.gameObject);
             Set(chance, "_timerImage", Ui<Image>("Timer", chance.gameObject));
 
             var over = Win<GameOverSubWindow>("GameOverSubWindow", go, false);
-            foreach (var b in new[] { "Share", "Rate", "Restart" }) Btn(b, over.gameObject);
-            Set(over, "_screenShot", Ui<Image>("Screenshot", over.gameObject), "_highScore", Label("HighScore", over.gameObject, "0"),
+            Set(over, "_screenShot", Ui<Image>("Screenshot", over.gameObject), "_highScore", Label("HighScore", over.gameObject),
                 "_addCoinsButton", Btn("AddCoins", over.gameObject).gameObject);
 
             return Set(w, "_scoreText", Label("Score", go, "0"), "_challengeCompleteMessage", rect,
@@ -155,7 +148,6 @@ namespace Example
             var w = Win<ShopWindow>("ShopWindow", ui, true);
             var go = w.gameObject;
             var view = ShopView = Add<ShopViewController>("ShopView", null, false);
-            view.At(0, 0, 5);
             view.Models = new GameObject[Prefabs.SkinIds.Length];
             for (int i = 0; i < view.Models.Length; i++)
             {
@@ -167,12 +159,8 @@ namespace Example
 
             var skins = Ui("Skins", go);
             var choose = Ui("Choose", skins);
-            Btn("Accept", choose);
             var buy = Ui("Buy", skins);
-            Btn("BuyButton", buy);
             var video = Ui("WatchVideo", skins);
-            Btn("WatchButton", video);
-            Btn("VideoForCoins", skins);
             var upgrades = Ui("Upgrades", go, false);
             Set(w, "_shopViewController", view, "_skinName", Label("Name", skins), "_chooseContainer", choose,
                 "_buyContainer", buy, "_price", Label("Price", buy), "_watchVideoContainer", video,
@@ -215,9 +203,8 @@ namespace Example
                 values[i] = Label("Value", backgrounds[i].gameObject);
                 marks[i] = Ui<Image>("Received", backgrounds[i].gameObject, false).gameObject;
             }
-            Btn("Close", popup);
             return Set(w, "_giftValues", values, "_receivedMarks", marks, "_dayBackgrounds", backgrounds,
-                "_timeLeftText", Label("TimeLeft", popup), "_balance", Label("Balance", popup, "0"),
+                "_timeLeftText", Label("TimeLeft", popup), "_balance", Label("Balance", popup),
                 "_dayHighlightBackground", Sprite("day_highlight"), "_dayHighlightReceivedMark", Sprite("received_highlight"),
                 "_popup", popup);
         }
