@@ -501,9 +501,10 @@ namespace UnityEngine
                 if (mb.isActiveAndEnabled && mb.started) Send(mb, message);
         }
 
+        // No script runs here, so the object list cannot change while it is walked.
         static void RootMotionPass()
         {
-            foreach (var go in objects.ToArray())
+            foreach (var go in objects)
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
                 foreach (var c in go.components)
