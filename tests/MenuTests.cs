@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ALNERO.Core;
 using ALNERO.Entity;
@@ -47,6 +48,7 @@ namespace Tests
             Assert.False(Get<GameObject[]>(lod, "_levels")[2].activeSelf);
             Assert.Equal(score.ToString(), Get<Text>(over, "_highScore").text);
             Assert.Equal(score, PlayGamesPlatform.HostBestScores["YOUR_LEADERBOARD_ID"]);
+            Assert.True(Get<Camera>(Get<GameOverScreenshotRenderer>(CurrentGame(), "_gameOverScreenshotRenderer"), "_cam").targetTexture == null);
             Relaunch();
             Assert.Equal(score, PlayerPrefs.GetInt("highScore", 0));
         }
@@ -272,7 +274,9 @@ namespace Tests
             LaunchWithoutGift();
             Assert.Equal("example-app-id", MobileAds.HostAppId);
             Assert.True(AdsProvider.IsInterLoaded());
-            for (int i = 0; i < 8; i++) AdsProvider.ShowInter();
+            var shown = new List<bool>();
+            for (int i = 0; i < 8; i++) AdsProvider.ShowInter(shown.Add);
+            Assert.Equal(new[] { false, false, false, true, false, false, false, true }, shown);
             Assert.Equal(2, MobileAds.HostShownInterstitials.Count);
             Assert.True(AdsProvider.IsInterLoaded());
 
@@ -285,6 +289,7 @@ namespace Tests
             Assert.Equal(ShowResult.Skipped, result);
             Assert.Equal("rewardedVideo", Assert.Single(Advertisement.HostShownPlacements));
 
+            AdsProvider.ShowBanner();
             AdsProvider.ShowBanner();
             Assert.Equal("example-banner-id", Assert.Single(MobileAds.HostBanners));
         }

@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OverlappingInvulnerabilityEndsWithTheLastTimerAndTheBlinkRestoresOpaqueMaterials()
+        public void OverlappingBoostsAndInvulnerabilityEndWithTheLastTimerEvenAcrossADeathAndTheBlinkRestoresOpaqueMaterials()
         {
             LaunchWithoutGift();
             var p = Find<Player>();
@@ -112,6 +112,23 @@ namespace Tests
             Assert.True(p.Vulnerable);
             Assert.Same(Get<Material[]>(p, "_playerMaterials"), body.materials);
             Assert.Same(Get<Material[]>(p, "_headMaterials"), head.materials);
+
+            p.SpeedUp(2f, 1f);
+            Host.Run(0.5f);
+            p.SpeedUp(2f, 1f);
+            Host.Run(0.7f);
+            Assert.Equal(2f, p.MoveSpeed);
+            Assert.True(Get<bool>(p, "_freezeCombo"));
+            Host.Run(0.5f);
+            Assert.Equal(1f, p.MoveSpeed);
+            Assert.False(Get<bool>(p, "_freezeCombo"));
+
+            p.MakeInvulnerable(0.5f);
+            p.Kill();
+            Host.Run(1f);
+            CurrentGame().OnSecondChanceGiven(true);
+            Host.Run(p.InvulnerabilityTime + 0.1f);
+            Assert.True(p.Vulnerable);
         }
 
         [Fact]

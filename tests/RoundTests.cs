@@ -76,6 +76,10 @@ namespace Tests
             Assert.True(stick.activeSelf);
             Assert.Equal(Game.GameState.Playing, CurrentGame().CurrentGameState);
             Assert.Equal(315f, P.transform.rotation.eulerAngles.y, 0.5f);
+            CrossPlatformInputManager.SetAxis("Horizontal", 0);
+            Host.Run(0.5f);
+            var ahead = P.transform.rotation.eulerAngles.y;
+            Assert.True(ahead < 0.5f || ahead > 359.5f, "yaw " + ahead);
 
             Relaunch();
             Assert.Equal(1, PlayerPrefs.GetInt("inputType", 0));

@@ -1,6 +1,7 @@
 // Stand-in for the Google Mobile Ads (AdMob) plug-in: an interstitial is loaded once LoadAd is
-// called; Show prints it, unloads it and raises OnAdClosed at once, as a viewer closing it. A
-// banner is only recorded. Host state resets on Host.WorldReset.
+// called; Show prints it, unloads it and raises OnAdClosed at once, as a viewer closing it;
+// Destroy unloads it. A banner shows (is recorded) once its request is loaded, until it is
+// destroyed. Host state resets on Host.WorldReset.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -29,6 +30,7 @@ namespace GoogleMobileAds.Api
 
         internal static void Shown(string adUnitId) => shown.Add(adUnitId);
         internal static void Banner(string adUnitId) => banners.Add(adUnitId);
+        internal static void BannerGone(string adUnitId) => banners.Remove(adUnitId);
     }
 
     public class AdRequest
@@ -55,10 +57,26 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
+        readonly string adUnitId, place;
+        bool loaded;
+
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
+            this.adUnitId = adUnitId;
+            place = adSize + " at " + position;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            loaded = true;
             MobileAds.Banner(adUnitId);
-            Debug.Log("[MobileAds] banner " + adUnitId + " " + adSize + " at " + position);
+            Debug.Log("[MobileAds] banner " + adUnitId + " " + place);
+        }
+
+        public void Destroy()
+        {
+            if (loaded) MobileAds.BannerGone(adUnitId);
+            loaded = false;
         }
     }
 
@@ -74,6 +92,8 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) { loaded = true; }
 
         public bool IsLoaded() => loaded;
+
+        public void Destroy() { loaded = false; }
 
         public void Show()
         {

@@ -322,7 +322,7 @@ namespace ALNERO.Core
 				_player.StopCoroutine(_scoreTimerRoutine);
 				_scoreTimerRoutine = ScoreTimer();
 				_player.StartCoroutine(_scoreTimerRoutine);
-				_player.StartCoroutine(HandleInputForPlayer());
+				StartListeningForInput();
 
 				// Death pointed the camera follow at PlayerFollowObject; this points it back at
 				// the player.

@@ -31,7 +31,7 @@ namespace ALNERO.Core
 
                 float angle = 0;
 
-                if (h != 0 && v != 0)
+                if (h != 0 || v != 0)
                 {
                     var joyStickAngle = new Vector2(h, v);
 
@@ -39,6 +39,9 @@ namespace ALNERO.Core
                     // Yaw of the stick direction on the ground plane. For example, h = 1, v = 1
                     // gives 45, and h = -1, v = 1 gives 315.
                     angle = Quaternion.LookRotation(joystickVector, Vector3.up).eulerAngles.y;
+                    // Straight ahead is 360, as 0 means no input.
+                    if (angle == 0)
+                        angle = 360;
                 }
 
                 return angle;

@@ -31,6 +31,8 @@ namespace ALNERO.Entity
         private ParticleSystem _smokeEffect;
         private ParticleSystem _blueAura;
         private int _invulnTimers;
+        private int _speedUpTimers;
+        private float _speedBeforeBoost;
         private bool _freezeCombo;
 
         public event CommonDelegates.BoolArgEventHandler ComboStateChanged;
@@ -114,21 +116,27 @@ namespace ALNERO.Entity
         }
         
         /// <summary>
-        /// Overlapping calls are not stacked. The first callback to run restores the speed saved by
-        /// its own call, and that speed may itself be a boosted value.
+        /// Overlapping calls are not stacked. The speed from before the first boost comes back when
+        /// the last outstanding timer ends, like MakeInvulnerable's.
         /// </summary>
         public void SpeedUp(float speed, float time)
         {
             _smokeEffect.Play();
-            var prevSpeed = MoveSpeed;
+            if (_speedUpTimers == 0)
+                _speedBeforeBoost = MoveSpeed;
+            _speedUpTimers++;
             MoveSpeed = speed;
             _unitAnimator.speed = 2;
             _freezeCombo = true;
             
             CommonUtils.InvokeInTime(() =>
             {
+                _speedUpTimers--;
+                if (_speedUpTimers > 0)
+                    return;
+
                 _freezeCombo = false;
-                MoveSpeed = prevSpeed;
+                MoveSpeed = _speedBeforeBoost;
                 _unitAnimator.speed = 1;
                 _smokeEffect.Stop();
             }, this, time);
@@ -159,16 +167,16 @@ namespace ALNERO.Entity
             _invulnTimers++;
             CommonUtils.InvokeInTime(() =>
             {
-                // Nothing is restored after death, so a dead player never becomes vulnerable
-                // again.
+                // The count drops after death too, so a revived player's own timer ends his
+                // invulnerability; a dead player is left as he is.
+                _invulnTimers--;
+
                 if (State != UnitState.Dead)
                 {
                     if (effect)
                     {
                         _blueAura.Stop();
                     }
-                    
-                    _invulnTimers--;
                     
                     if (_invulnTimers == 0)
                     {

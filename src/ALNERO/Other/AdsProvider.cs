@@ -39,6 +39,13 @@ namespace ALNERO.Other
 
         private void PreloadInter()
         {
+            // The ad before, closed or never loaded, is released before a new one replaces it.
+            if (_interstitial != null)
+            {
+                _interstitial.OnAdClosed -= _interstitial_OnAdClosed;
+                _interstitial.Destroy();
+            }
+
             var interId = _admobInterID;
             _interstitial = new InterstitialAd(interId);            
             var request = new AdRequest.Builder().Build();
@@ -52,8 +59,11 @@ namespace ALNERO.Other
         public static void ShowBanner()
         {
             var bannerId = _instance._admobBannerID;
-            // The banner is only created, with no request loaded here.
+            // A banner shown before is replaced, not left behind.
+            if (_instance._banner != null)
+                _instance._banner.Destroy();
             _instance._banner = new BannerView(bannerId, AdSize.Banner, AdPosition.Bottom);
+            _instance._banner.LoadAd(new AdRequest.Builder().Build());
         }
         
         public static bool IsInterLoaded()
@@ -61,13 +71,18 @@ namespace ALNERO.Other
             return _instance._interstitial.IsLoaded();
         }
         
+        /// <summary>
+        /// onComplete, when given, learns whether an interstitial was shown.
+        /// </summary>
         public static void ShowInter(Action<bool> onComplete = null)
         {
+            bool shown = false;
             if (_instance._interstitial.IsLoaded())
             {
                 if (_instance._interCounter % 4 == 0)
                 {
                     _instance._interstitial.Show();
+                    shown = true;
                 }
                 
                 _instance._interCounter++;
@@ -77,6 +92,9 @@ namespace ALNERO.Other
                 // A not-loaded call reloads without advancing the counter.
                 _instance.PreloadInter();
             }
+
+            if (onComplete != null)
+                onComplete(shown);
         }
 
         private static void _interstitial_OnAdClosed(object sender, EventArgs e)

@@ -91,12 +91,14 @@ public class EnemyIKController : MonoBehaviour
         // means the unit is on the left.
         Vector3 pos = transform.InverseTransformPoint(unit.position + new Vector3(0f, 1.5f, 0f));
         Transform usedHandle = RightHandHandle;
-        _rightKick = true;
         if (pos.x < 0f)
         {
             usedHandle = LeftHandHandle;
             _leftKick = true;
-            _rightKick = false;
+        }
+        else
+        {
+            _rightKick = true;
         }
 
         // The kick flag is set before this check, so a refused kick still leaves that side's IK
@@ -106,7 +108,7 @@ public class EnemyIKController : MonoBehaviour
             return false;
         }
 
-        Vector3 initLocalPos = usedHandle.localPosition;
+        Vector3 initLocalPos = usedHandle == LeftHandHandle ? _initLeftHandleLocalPos : _initRightHandleLocalPos;
 
         // With ping-pong looping the handle goes out and back, about 0.5 seconds in total, and
         // then returns to where it started.

@@ -88,6 +88,7 @@ namespace ALNERO.Other
             // on the CPU side only.
             Texture2D Image = new Texture2D(rt.width, rt.height);
             Image.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+            Destroy(rt);
 
 
             rt = new RenderTexture(256, 256, 16);
@@ -101,6 +102,8 @@ namespace ALNERO.Other
 
             // Resetting the active texture gives later rendering the screen back.
             RenderTexture.active = null;
+            _cam.targetTexture = null;
+            Destroy(rt);
 
             ScreenshotTaken(Image, lowResImage);
 

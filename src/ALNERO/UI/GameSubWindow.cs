@@ -47,6 +47,7 @@ namespace ALNERO.UI
         }
         else
         {
+          LeanTween.cancel(_hearts[i].gameObject);
           _hearts[i].gameObject.SetActive(i < newValue);
           _hearts[i].transform.localScale = Vector3.one;
           var origCol = _hearts[i].color;
