@@ -15,11 +15,11 @@ namespace ALNERO.Core
         private const string _inputTypeKey = "inputType";
         private const string _balanceKey = "balance";
         private const string _openedSkinsKey = "openedSkins";
-        private const string _watchedVideos = "watchedVideos";
+        private const string _watchedVideosKey = "watchedVideos";
         private const string _currentSkinKey = "currentSkin";
         private const string _soundKey = "_sound";
         private const string _musicKey = "_music";
-        private const string _challengeNubmerKey = "_challengeNumber";
+        private const string _challengeNumberKey = "_challengeNumber";
         private const string _challengeInfoKey = "_challengeInfo";
         private const string _nextRewardDateKey = "_nextRewardDate";
         private const string _daysInRowKey = "_daysInRow";
@@ -128,7 +128,7 @@ namespace ALNERO.Core
                 // the setter to be saved.
                 Dictionary<int, int> result = new Dictionary<int, int>();
                 
-                string source = PlayerPrefs.GetString(_watchedVideos, string.Empty);
+                string source = PlayerPrefs.GetString(_watchedVideosKey, string.Empty);
                 if (!string.IsNullOrEmpty(source))
                 {
                     var records = source.Split(';');
@@ -161,7 +161,7 @@ namespace ALNERO.Core
                     serializedString += enumerator.Current + "-" + value[enumerator.Current];
                 }
 
-                PlayerPrefs.SetString(_watchedVideos, serializedString);
+                PlayerPrefs.SetString(_watchedVideosKey, serializedString);
             }
         }
 
@@ -216,11 +216,11 @@ namespace ALNERO.Core
         {
             get
             {
-                return PlayerPrefs.GetInt(_challengeNubmerKey, 1);
+                return PlayerPrefs.GetInt(_challengeNumberKey, 1);
             }
             set
             {
-                PlayerPrefs.SetInt(_challengeNubmerKey, value);
+                PlayerPrefs.SetInt(_challengeNumberKey, value);
             }
         }
 
@@ -283,7 +283,7 @@ namespace ALNERO.Core
             }
         }
 
-        private int _bootsSpawnlevel
+        private int _bootsSpawnLevel
         {
             get
             {
@@ -343,7 +343,7 @@ namespace ALNERO.Core
             }
         }
 
-        public void OnScoreRecieved(int newScore)
+        public void OnScoreReceived(int newScore)
         {
             // The score is stored and submitted only when it is strictly above the current high
             // score, so an equal score does nothing.
@@ -388,7 +388,7 @@ namespace ALNERO.Core
         public Dictionary<PickableType, int[]> GetUpgradeLevels()
         {
             Dictionary<PickableType, int[]> result = new Dictionary<PickableType, int[]>();
-            result.Add(PickableType.Boots, new int[] { _bootsSpawnlevel, _bootsValueLevel });
+            result.Add(PickableType.Boots, new int[] { _bootsSpawnLevel, _bootsValueLevel });
             result.Add(PickableType.Invulnerability, new int[] { _invulnSpawnLevel, _invulnValueLevel });
             // Card has no saved value level, so 1 is always reported for it.
             result.Add(PickableType.Card, new int[] { _cardSpawnLevel, 1 });
@@ -411,7 +411,7 @@ namespace ALNERO.Core
                     }
                     else
                     {
-                        _bootsSpawnlevel = newValue;
+                        _bootsSpawnLevel = newValue;
                     }
                     break;
                 case PickableType.Invulnerability:

@@ -249,7 +249,7 @@ namespace ALNERO.Core
         
         private void Game_GameOverScoreTranslate(int value)
         {
-            _appDataManager.OnScoreRecieved(value);
+            _appDataManager.OnScoreReceived(value);
             _uiManager.OnHighScoreTranslated(_appDataManager.HighScore);
         }
 
@@ -310,10 +310,10 @@ namespace ALNERO.Core
             _appDataManager.AddSkin(value);
         }
 
-        private void UiManager_SkinBought(int firstValue, int secondValue)
+        private void UiManager_SkinBought(int id, int price)
         {
-            _appDataManager.AddSkin(firstValue);
-            _appDataManager.ChangeBalance(-secondValue);
+            _appDataManager.AddSkin(id);
+            _appDataManager.ChangeBalance(-price);
             _uiManager.OnBalanceChanged(_appDataManager.Balance);
         }
 

@@ -210,7 +210,7 @@ namespace ALNERO.Core
 
 
 		private Challenge _challenge;
-		private bool _rewardRecieved;
+		private bool _rewardReceived;
 
 
 

@@ -31,7 +31,7 @@ namespace ALNERO.Core
 		/// nothing here turns them off again.
 		/// </summary>
 		private int _startSpawnMediumEnemiesScore = 200;
-		private int _insreaseMaxMediumAmountStep = 500;
+		private int _increaseMaxMediumAmountStep = 500;
 		private int _mediumEnemiesLimit = 2;
 		private bool _spawnMediumEnemies = false;
 		#endregion
@@ -41,7 +41,7 @@ namespace ALNERO.Core
 		private int _maxActiveStrongEnemies = 1;
 		private int _currentlyActiveStrongEnemies = 0;
 		private int _startSpawnStrongEnemiesScore = 600;
-		private int _insreaseMaxStrongAmountStep = 800;
+		private int _increaseMaxStrongAmountStep = 800;
 		private int _strongEnemiesLimit = 1;
 		private bool _spawnStrongEnemies = false;
 		#endregion
@@ -71,16 +71,16 @@ namespace ALNERO.Core
 			_mediumEnemiesPool = new Pool(mediumEnemy, 3, new GameObject("MediumEnemies").transform);
 			#endregion
 
-			#region Inatilize strong enemies data
+			#region Initialize strong enemies data
 			GameObject strongEnemy = Resources.Load("Prefabs/Entities/Enemies/StrongEnemy") as GameObject;
 			_strongEnemiesPool = new Pool(strongEnemy, 2, new GameObject("StrongEnemies").transform);
 			#endregion
 
-			GameObject _spawnPositionsContainer = GameObject.FindGameObjectWithTag("SpawnPositionsContainer");
-			_spawnPositionTransforms = new Transform[_spawnPositionsContainer.transform.childCount];
+			GameObject spawnPositionsContainer = GameObject.FindGameObjectWithTag("SpawnPositionsContainer");
+			_spawnPositionTransforms = new Transform[spawnPositionsContainer.transform.childCount];
 
 			// Index 0 of this array is the container's own transform, hence the i + 1 offset.
-			Transform[] transforms = _spawnPositionsContainer.GetComponentsInChildren<Transform>();
+			Transform[] transforms = spawnPositionsContainer.GetComponentsInChildren<Transform>();
 			for (int i = 0; i < _spawnPositionTransforms.Length; i++)
 			{
 				_spawnPositionTransforms[i] = transforms[i + 1];
@@ -100,7 +100,7 @@ namespace ALNERO.Core
 
 			// The cap grows by one per full step and is clamped to 1..limit. With step 500 and
 			// limit 2, a score of 999 gives 1 and 1000 or more gives 2.
-			int amountToSpawn = newScore / _insreaseMaxMediumAmountStep;
+			int amountToSpawn = newScore / _increaseMaxMediumAmountStep;
 			if (amountToSpawn > 0)
 			{
 				_maxActiveMediumEnemies = amountToSpawn;
@@ -116,7 +116,7 @@ namespace ALNERO.Core
 
 			// With step 800 and limit 1, the strong cap stays at 1 for any score; 1600 / 800 = 2
 			// is clamped back to 1.
-			amountToSpawn = newScore / _insreaseMaxStrongAmountStep;
+			amountToSpawn = newScore / _increaseMaxStrongAmountStep;
 			if (amountToSpawn > 0)
 			{
 				_maxActiveStrongEnemies = amountToSpawn;

@@ -103,7 +103,7 @@ namespace ALNERO.Core
 		private EnemiesManager _enemiesManager;
 		private PickablesManager _pickablesManager;
         private InputManager _playerInputManager;
-		private EndlessLevelManager _endlesslevelManager;
+		private EndlessLevelManager _endlessLevelManager;
 
 		private Player _player;
 		private GameState _gameState = GameState.Ready;
@@ -170,8 +170,8 @@ namespace ALNERO.Core
 			_gameOverScreenshotRenderer.ScreenshotTaken += new CommonDelegates.TwoTexture2DArgEventDelegate(GameOverScreenshotRenderer_ScreenshotTaken);
 			
 			GameObject levelManager = new GameObject("levelMap");
-			_endlesslevelManager = levelManager.AddComponent<EndlessLevelManager>();
-			_endlesslevelManager.Init(_player.PlayerFollowObject);
+			_endlessLevelManager = levelManager.AddComponent<EndlessLevelManager>();
+			_endlessLevelManager.Init(_player.PlayerFollowObject);
 
 			_music = Camera.main.GetComponent<AudioSource>();
 			_globalSoundController = Object.FindObjectOfType<SurroundingSoundsController>();

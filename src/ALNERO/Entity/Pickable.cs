@@ -24,10 +24,10 @@ namespace ALNERO.Entity
         [SerializeField] protected ParticleSystem _aura;
         [SerializeField] protected AudioClip _pickedUpSound;
 
-        public event OnPibckableEvent PickedUp;
-        public event OnPibckableEvent Disabled;
+        public event OnPickableEvent PickedUp;
+        public event OnPickableEvent Disabled;
 
-        public delegate void OnPibckableEvent(Pickable sender);
+        public delegate void OnPickableEvent(Pickable sender);
 
         protected void Start()
         {

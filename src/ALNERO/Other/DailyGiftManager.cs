@@ -10,7 +10,7 @@ namespace ALNERO.Other
     /// </summary>
     public class DailyGiftManager
     {
-        private long _timeBeforeNextGift;
+        private long _nextGiftDate;
         private int[] _gifts;
         private int _current;
         
@@ -18,9 +18,9 @@ namespace ALNERO.Other
 
         public event OnGiftReceived GiftReceived; 
 
-        public DailyGiftManager(long timeBeforeGift, int current)
+        public DailyGiftManager(long nextGiftDate, int current)
         {   
-            _timeBeforeNextGift = timeBeforeGift;
+            _nextGiftDate = nextGiftDate;
             _gifts = new[] { 25, 50, 100, 150, 200};
             _current = current;
         }
@@ -28,7 +28,7 @@ namespace ALNERO.Other
         /// <summary>
         /// Compares against local time, so clock changes shift availability.
         /// </summary>
-        private bool _giftAvailable { get { return _timeBeforeNextGift == 0 || DateTime.Now.Ticks >= _timeBeforeNextGift; } }
+        private bool _giftAvailable { get { return _nextGiftDate == 0 || DateTime.Now.Ticks >= _nextGiftDate; } }
 
         public bool CheckGift()
         {
@@ -38,7 +38,7 @@ namespace ALNERO.Other
             // countdown. GiftReceived must have a subscriber.
             if (_giftAvailable)
             {   
-                _timeBeforeNextGift = DateTime.Now.AddHours(24).Ticks;
+                _nextGiftDate = DateTime.Now.AddHours(24).Ticks;
                 GiftReceived(_gifts, _current, GetTimeBeforeNextReward());
                 isAvailable = true;
                 
@@ -54,7 +54,7 @@ namespace ALNERO.Other
         /// </summary>
         private TimeSpan GetTimeBeforeNextReward()
         {
-            var ts = new DateTime(_timeBeforeNextGift) - DateTime.Now;
+            var ts = new DateTime(_nextGiftDate) - DateTime.Now;
 
             if (ts.TotalSeconds > 0)
             {

@@ -86,8 +86,8 @@ namespace ALNERO.Other
 
             // Only the low-resolution texture has Apply called, so this one holds the read pixels
             // on the CPU side only.
-            Texture2D Image = new Texture2D(rt.width, rt.height);
-            Image.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+            Texture2D image = new Texture2D(rt.width, rt.height);
+            image.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
             Destroy(rt);
 
 
@@ -105,7 +105,7 @@ namespace ALNERO.Other
             _cam.targetTexture = null;
             Destroy(rt);
 
-            ScreenshotTaken(Image, lowResImage);
+            ScreenshotTaken(image, lowResImage);
 
             gameObject.SetActive(false);
         }

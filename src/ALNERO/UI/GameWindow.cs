@@ -59,8 +59,8 @@ namespace ALNERO.UI {
             if (animate) {
                 // The previous score is read back from the label, so the label must always hold a
                 // plain integer. Otherwise int.Parse throws.
-                int oldscore = int.Parse(_scoreText.text);
-                int scoreIncr = newScore - oldscore;
+                int oldScore = int.Parse(_scoreText.text);
+                int scoreIncr = newScore - oldScore;
                 // Only gains pop up. A zero or negative change just updates the label.
                 if (scoreIncr > 0) {
                     GameObject floatingTextGO = _floatingTextPool.Get();
@@ -111,7 +111,7 @@ namespace ALNERO.UI {
         public void OnChallengeComplete() {
             // The starting x is captured so the message can slide to x = 0 over 0.5 s, hold for 2
             // s, then return to this x over 0.5 s, about 3 s in all.
-            float xOK = _challengeCompleteMessage.anchoredPosition.x;
+            float startX = _challengeCompleteMessage.anchoredPosition.x;
             LTSeq challengeSeq = LeanTween.sequence(true);
             challengeSeq.append(
                 LeanTween.value(
@@ -129,7 +129,7 @@ namespace ALNERO.UI {
                     (value) => {
                         _challengeCompleteMessage.anchoredPosition = new Vector2(value, _challengeCompleteMessage.anchoredPosition.y);
                     },
-                    0, xOK, .5f
+                    0, startX, .5f
                 ).setEaseInOutCubic() 
             );
         }

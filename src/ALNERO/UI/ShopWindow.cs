@@ -128,7 +128,7 @@ namespace ALNERO.UI
             _chosenSkin = _currentlyUsedSkin = GetSkinIndexByID(currentSkin);
 
             // Only Boots, Invulnerability and Card are handled, and Card has only a spawn-rate
-            // row. UpdateUpgradeButtonsAvialibility() and the Upgrade* handlers read all three
+            // row. UpdateUpgradeButtonsAvailability() and the Upgrade* handlers read all three
             // _current*Upgrade fields, so the array must contain each of these types.
             for (int i = 0; i < upgrades.Length; i++)
             {
@@ -242,7 +242,7 @@ namespace ALNERO.UI
 
             // Tints the row and may raise HasAvailableUpgrades, but does not update the
             // notification icon.
-            UpdateUpgradeButtonsAvialibility(pickableType, isValue, newPrice);
+            UpdateUpgradeButtonsAvailability(pickableType, isValue, newPrice);
 
             // Only reaching the maximum changes visibility. The below-max branch leaves the price
             // field, coin, max icon and button interactivity as they are.
@@ -259,7 +259,7 @@ namespace ALNERO.UI
             }
         }
 
-        private void UpdateUpgradeButtonsAvialibility(Pickable.PickableType pickableType, bool isValue, int newPrice)
+        private void UpdateUpgradeButtonsAvailability(Pickable.PickableType pickableType, bool isValue, int newPrice)
         {
             Button upgradeButton;
             Image upgradeCoin;
@@ -300,7 +300,7 @@ namespace ALNERO.UI
         /// Recomputes every row against the current balance. Unlike the per-row overload, this one
         /// clears the flag first and updates the notification icon.
         /// </summary>
-        private void UpdateUpgradeButtonsAvialibility()
+        private void UpdateUpgradeButtonsAvailability()
         {
             // Rows already at maximum are recoloured too, but they stay non-interactable.
             _speedDurationUpgradeButton.GetComponent<Image>().color = _balance >= _currentSpeedUpgrade.NextValuePrice ? Color.white : new Color(1f, 1f, 1f, .6f);
@@ -326,7 +326,7 @@ namespace ALNERO.UI
         public void UpdateBalance(int newValue)
         {
             _balance = newValue;
-            UpdateUpgradeButtonsAvialibility();
+            UpdateUpgradeButtonsAvailability();
         }
 
         #region ActionHandlers

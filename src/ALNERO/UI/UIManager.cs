@@ -76,7 +76,7 @@ namespace ALNERO.UI
 
       _shopWindow.SkinChosen += ShopWindow_SkinChosen;
       _shopWindow.SkinBought += ShopWindow_SkinBought;
-      _shopWindow.VideoWatchedForSkin += ShopWindow_VideoWatchedForSKin;
+      _shopWindow.VideoWatchedForSkin += ShopWindow_VideoWatchedForSkin;
       _shopWindow.SkinUnlocked += ShopWindow_SkinUnlocked;
       _shopWindow.VideoWatchedForCurrency += OnVideoWatchedForCurrency;
       _shopWindow.UpgradeRequested += ShopWindow_UpgradeRequested;
@@ -119,9 +119,9 @@ namespace ALNERO.UI
       AnimateCoins(_menuWindow.GetChallengeUIWorldPos(), _balance.transform.position, onComplete);
     }
 
-    public void InitChallenge(int nubmer, string description, float completeRatio)
+    public void InitChallenge(int number, string description, float completeRatio)
     {
-      _menuWindow.InitChallenge(nubmer, description, completeRatio);
+      _menuWindow.InitChallenge(number, description, completeRatio);
     }
 
     public void OnChallengeComplete()
@@ -302,7 +302,7 @@ namespace ALNERO.UI
       }
     }
 
-    private void ShopWindow_VideoWatchedForSKin(int value)
+    private void ShopWindow_VideoWatchedForSkin(int value)
     {
       if (VideoWatchedForSkin != null)
       {
@@ -310,11 +310,11 @@ namespace ALNERO.UI
       }
     }
 
-    private void ShopWindow_SkinBought(int firstValue, int secondValue)
+    private void ShopWindow_SkinBought(int id, int price)
     {
       if (SkinBought != null)
       {
-        SkinBought(firstValue, secondValue);
+        SkinBought(id, price);
       }
     }
 

@@ -8,7 +8,7 @@ namespace Assets.Content.Scripts.Core.UI.Utils
     public class PerfomanceOptimizer : MonoBehaviour
     {
         private int width;
-        private int heigth;
+        private int height;
         private float ratio;
         [Range(0.5f, 1f)]
         public float targetScreenSize = 1f;
@@ -29,8 +29,8 @@ namespace Assets.Content.Scripts.Core.UI.Utils
             }
 
             width = Screen.width;
-            heigth = Screen.height;
-            ratio = width / (float)heigth;
+            height = Screen.height;
+            ratio = width / (float)height;
 
             ChangeResolution();
 
@@ -42,8 +42,8 @@ namespace Assets.Content.Scripts.Core.UI.Utils
         public void ChangeResolution()
         {
             // The aspect ratio is kept; for example, 1920x1080 at 0.5 becomes 960x540.
-            int newWidth = (int)(heigth * ratio * targetScreenSize);
-            int newHeight = (int)(heigth * targetScreenSize);
+            int newWidth = (int)(height * ratio * targetScreenSize);
+            int newHeight = (int)(height * targetScreenSize);
 
             Screen.SetResolution(newWidth, newHeight, Screen.fullScreen);
         }
