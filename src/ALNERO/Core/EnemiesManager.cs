@@ -256,7 +256,7 @@ namespace ALNERO.Core
 
 				// Subscribed on every spawn. Despawn removes it, so a pooled enemy reused later is
 				// not handled twice.
-				enemy.StateChanged += new Unit.OnStateChanged(Enemy_StateChanged);
+				enemy.StateChanged += Enemy_StateChanged;
 
 				enemy.transform.LookAt(_targetPlayer.transform);
 

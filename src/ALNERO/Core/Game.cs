@@ -136,22 +136,22 @@ namespace ALNERO.Core
 		{
 			// Subscribed first so the state set at the end of the constructor already reaches the
 			// handler. Ready has no case there.
-			this.GameStateChanged += new OnGameStateChanged(Game_GameStateChanged);
+			GameStateChanged += Game_GameStateChanged;
 
             _playerInputManager = new InputManager(InputType);
 
 			_scoreManager = new ScoreManager();
-			_scoreManager.ScoreChanged += new CommonDelegates.IntBoolArgEventHandler(ScoreManager_ScoreChanged);
+			_scoreManager.ScoreChanged += ScoreManager_ScoreChanged;
 			_scoreManager.ScoreChangedDelta += ScoreManager_ScoreChangedDelta;
-			_scoreManager.ScoringModeChanged += new ScoreManager.OnScoringModeChanged(ScoreManager_ScoringModeChanged);
-			_scoreManager.ComboMultiplierChanged += new CommonDelegates.IntArgEventHandler(ScoreManager_ComboMultiplierChanged);
+			_scoreManager.ScoringModeChanged += ScoreManager_ScoringModeChanged;
+			_scoreManager.ComboMultiplierChanged += ScoreManager_ComboMultiplierChanged;
 
 			// The prefab name comes from the saved skin, so every skin needs a prefab under
 			// Prefabs/Entities/Player.
 			GameObject playerPref = Object.Instantiate(Resources.Load("Prefabs/Entities/Player/" + gameData.CurrentSkin)) as GameObject;
 			_player = playerPref.GetComponent<Player>();
-			_player.StateChanged += new Unit.OnStateChanged(Player_StateChanged);
-			_player.ComboStateChanged += new CommonDelegates.BoolArgEventHandler(Player_ComboStateChanged);
+			_player.StateChanged += Player_StateChanged;
+			_player.ComboStateChanged += Player_ComboStateChanged;
 
             _player.InitStats();
 			_player.OnSpawned();
@@ -160,14 +160,14 @@ namespace ALNERO.Core
 			_enemiesManager.EnemyDied += EnemiesManager_EnemyDied;
 
 			_pickablesManager = new PickablesManager(_player);
-			_pickablesManager.PickablePickedUp += new PickablesManager.OnPickablePickedUp(PickableManager_PickedUp);
+			_pickablesManager.PickablePickedUp += PickableManager_PickedUp;
 
 			_playerFollowObjects = Object.FindObjectOfType<FollowWithOffset>();
 			_playerFollowObjects.Target = _player.transform;
 
 			_gameOverScreenshotRenderer = Object.FindObjectOfType<GameOverScreenshotRenderer>();
 			_gameOverScreenshotRenderer.Init(_player, _enemiesManager, gameData.HighScore);
-			_gameOverScreenshotRenderer.ScreenshotTaken += new CommonDelegates.TwoTexture2DArgEventDelegate(GameOverScreenshotRenderer_ScreenshotTaken);
+			_gameOverScreenshotRenderer.ScreenshotTaken += GameOverScreenshotRenderer_ScreenshotTaken;
 			
 			GameObject levelManager = new GameObject("levelMap");
 			_endlessLevelManager = levelManager.AddComponent<EndlessLevelManager>();
@@ -331,7 +331,7 @@ namespace ALNERO.Core
 
 				_pickablesManager.StartSpawning();
 
-				LeanTween.value(Camera.main.gameObject, (float value) => { Camera.main.fieldOfView = value; }, Camera.main.fieldOfView, 60f, .5f).setEaseInOutBounce(); ;
+				LeanTween.value(Camera.main.gameObject, (float value) => { Camera.main.fieldOfView = value; }, Camera.main.fieldOfView, 60f, .5f).setEaseInOutBounce();
             }
             else
 			{
@@ -415,7 +415,7 @@ namespace ALNERO.Core
 
 				_playerFollowObjects.Target = _player.PlayerFollowObject;
 
-				LeanTween.value(Camera.main.gameObject, (float value) => { Camera.main.fieldOfView = value; }, Camera.main.fieldOfView, 30f, .5f).setEaseInOutBounce(); ;
+				LeanTween.value(Camera.main.gameObject, (float value) => { Camera.main.fieldOfView = value; }, Camera.main.fieldOfView, 30f, .5f).setEaseInOutBounce();
             }
 
 			// Checked after the death branch, so a death never raises PlayerHPChanged, because the
