@@ -33,7 +33,7 @@ public class FPS : MonoBehaviour
         float timeNow = Time.realtimeSinceStartup;
         if (timeNow > lastInterval + updateInterval)
         {
-            fps = (float)frames / (timeNow - lastInterval);
+            fps = frames / (timeNow - lastInterval);
             frames = 0;
             lastInterval = timeNow;
         }

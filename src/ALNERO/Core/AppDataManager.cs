@@ -42,8 +42,7 @@ namespace ALNERO.Core
         private void LoadSkinsList()
         {
             _openedSkinsList = new List<int>();
-            string rawSkins = _openedSkins;
-            string[] skins = rawSkins.Split(',');
+            string[] skins = _openedSkins.Split(',');
 
             for (int i = 0; i < skins.Length; i++)
             {
@@ -192,7 +191,7 @@ namespace ALNERO.Core
             get
             {
                 // Any stored value other than 1 reads as off.
-                return PlayerPrefs.GetInt(_soundKey, 1) == 1 ? true : false;
+                return PlayerPrefs.GetInt(_soundKey, 1) == 1;
             }
             set
             {
@@ -204,7 +203,7 @@ namespace ALNERO.Core
         {
             get
             {
-                return PlayerPrefs.GetInt(_musicKey, 1) == 1 ? true : false;
+                return PlayerPrefs.GetInt(_musicKey, 1) == 1;
             }
             set
             {
@@ -244,8 +243,7 @@ namespace ALNERO.Core
         {
             get
             {
-                string safeTime = PlayerPrefs.GetString(_nextRewardDateKey, "0");
-                return long.Parse(safeTime);
+                return long.Parse(PlayerPrefs.GetString(_nextRewardDateKey, "0"));
             }
             set
             {

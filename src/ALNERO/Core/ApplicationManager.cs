@@ -123,7 +123,7 @@ namespace ALNERO.Core
             // after the gift dialog closes.
             CommonUtils.InvokeInTime(() =>
             {
-                if(_dailyGiftManager.CheckGift() == false)
+                if(!_dailyGiftManager.CheckGift())
                 {
                     if (_challengeManager.ChallengeComplete())
                     {

@@ -136,11 +136,11 @@ namespace ALNERO.Core
 				}
 				Total = Random.Range(0, 2) == 1;
 
-				if (Total == true)
+				if (Total)
 				{
 					// Scales a total goal by 1.25 to 2.5 times, for example 300 becomes between
 					// 375 and 750.
-					Goal += (int)(Goal * Random.Range(0.25f, 1.5f)); ;
+					Goal += (int)(Goal * Random.Range(0.25f, 1.5f));
 				}
 				// For example 380 becomes 350 and 87 becomes 80.
 				if (Goal > 150)
@@ -152,7 +152,7 @@ namespace ALNERO.Core
 					Goal = Goal - (Goal % 10);
 				}
 
-				Reward = (int)(10);
+				Reward = 10;
 				Progress = 0;
 				Completed = false;
 			}
@@ -183,7 +183,7 @@ namespace ALNERO.Core
 						description += "Stay active for " + Goal + " seconds";
 						break;
 				}
-				description += (Total == true) ? " in total" : " in one run";
+				description += Total ? " in total" : " in one run";
 
 				return description;
 			}
@@ -195,11 +195,11 @@ namespace ALNERO.Core
 
 				// Field order must match the indices parsed in the string constructor.
 				info += ((int)Type).ToString() + ",";         //type
-				info += ((Total == true)? 1 : 0).ToString() + ",";	//total
+				info += (Total ? 1 : 0).ToString() + ",";	//total
 				info += Goal.ToString() + ",";                 //goal
 				info += Reward.ToString() + ",";               //reward
 				info += Progress.ToString() + ",";			  //progress
-				info += ((Completed == true)? 1 : 0).ToString();  //completed
+				info += (Completed ? 1 : 0).ToString();  //completed
 
 				return info;
 			}
@@ -291,7 +291,7 @@ namespace ALNERO.Core
 		{
 			// A one-run challenge loses unfinished progress when the run ends; completed ones are
 			// kept.
-			if (_challenge.Total == false && _challenge.Progress < _challenge.Goal)
+			if (!_challenge.Total && _challenge.Progress < _challenge.Goal)
 			{
 				_challenge.Progress = 0;
 			}
@@ -309,13 +309,9 @@ namespace ALNERO.Core
 
 		public float GetChallengeCompleteRatio()
 		{
-			float ratio = 0;
-
 			// Score deltas are added whole, so on the final step this can exceed 1, for example
 			// 230 of 200 gives 1.15.
-			ratio = (1.0f / _challenge.Goal) * _challenge.Progress;
-
-			return ratio;
+			return (1.0f / _challenge.Goal) * _challenge.Progress;
 		}
 
 		public bool ChallengeComplete()

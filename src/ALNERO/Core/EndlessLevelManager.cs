@@ -11,11 +11,6 @@ namespace ALNERO.Core
 
 		private float _moveDistance;
 
-		public EndlessLevelManager()
-		{
-			
-		}
-
 		public void Init(Transform playerTransform)
 		{
 			// Must be called before the first FixedUpdate, which reads the player and the grid.
@@ -86,8 +81,7 @@ namespace ALNERO.Core
 
 		private void MoveAllTiles(Vector2 direction)
 		{
-			Vector3 moveDelta;
-			moveDelta = new Vector3();
+			Vector3 moveDelta = new Vector3();
 			moveDelta.x = direction.x == -1 ? -_tileSize : direction.x == 1 ? _tileSize : 0;
 			moveDelta.z = direction.y == -1 ? -_tileSize : direction.y == 1 ? _tileSize : 0;
 

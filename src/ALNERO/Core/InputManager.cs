@@ -33,9 +33,7 @@ namespace ALNERO.Core
 
                 if (h != 0 || v != 0)
                 {
-                    var joyStickAngle = new Vector2(h, v);
-
-                    Vector3 joystickVector = new Vector3(joyStickAngle.x, 0, joyStickAngle.y) - Vector3.zero;
+                    Vector3 joystickVector = new Vector3(h, 0, v);
                     // Yaw of the stick direction on the ground plane. For example, h = 1, v = 1
                     // gives 45, and h = -1, v = 1 gives 315.
                     angle = Quaternion.LookRotation(joystickVector, Vector3.up).eulerAngles.y;
@@ -62,9 +60,7 @@ namespace ALNERO.Core
                 // Presses over a UI element for pointer 0 are ignored.
                 if (Input.GetMouseButton(0) && !EventSystem.current.IsPointerOverGameObject(0))
                 {
-                    bool left = false;
-
-                    left = Input.mousePosition.x < Screen.width * .5f;
+                    bool left = Input.mousePosition.x < Screen.width * .5f;
 
                     if (left)
                     {

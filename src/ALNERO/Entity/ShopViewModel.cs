@@ -6,10 +6,6 @@ namespace ALNERO.Entity
     {
         private Animator _animator;
 
-        public ShopViewModel()
-        {
-        }
-
         private void Start()
         {
             _animator = GetComponent<Animator>();

@@ -136,7 +136,7 @@ namespace ALNERO.Entity
             {
                 // Sets HP to zero through the property, so State and its event update before Die
                 // runs.
-                HP = (HP - HP);
+                HP = 0;
                 Vulnerable = false;
                 Die(transform.position);
             }

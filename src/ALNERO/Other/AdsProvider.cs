@@ -29,8 +29,7 @@ namespace ALNERO.Other
         {
             _instance = this;
             
-            var appId = _instance._admobAppID;
-            MobileAds.Initialize(appId);
+            MobileAds.Initialize(_admobAppID);
 
             PreloadInter();
 
@@ -46,23 +45,21 @@ namespace ALNERO.Other
                 _interstitial.Destroy();
             }
 
-            var interId = _admobInterID;
-            _interstitial = new InterstitialAd(interId);            
+            _interstitial = new InterstitialAd(_admobInterID);            
             var request = new AdRequest.Builder().Build();
             _interstitial.LoadAd(request);
 
             // Each preload subscribes to a new ad object, and the handler unsubscribes before
             // loading the next one.
-            _instance._interstitial.OnAdClosed += _interstitial_OnAdClosed;          
+            _interstitial.OnAdClosed += _interstitial_OnAdClosed;          
         }
 
         public static void ShowBanner()
         {
-            var bannerId = _instance._admobBannerID;
             // A banner shown before is replaced, not left behind.
             if (_instance._banner != null)
                 _instance._banner.Destroy();
-            _instance._banner = new BannerView(bannerId, AdSize.Banner, AdPosition.Bottom);
+            _instance._banner = new BannerView(_instance._admobBannerID, AdSize.Banner, AdPosition.Bottom);
             _instance._banner.LoadAd(new AdRequest.Builder().Build());
         }
         

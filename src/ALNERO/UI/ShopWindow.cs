@@ -213,18 +213,18 @@ namespace ALNERO.UI
             switch (pickableType)
             {
                 case Pickable.PickableType.Boots:
-                    statusField = isValue == true ? _speedDuration : _speedSpawnRate;
-                    upgradePriceField = isValue == true ? _speedDurationUpgradePrice : _speedSpawnUpgradePrice;
-                    upgradeCoin = isValue == true ? _speedDurationUpgradeCoin : _speedSpawnUpgradeCoin;
-                    upgradeButton = isValue == true ? _speedDurationUpgradeButton : _speedSpawnUpgradeButton;
-                    maxIcon = isValue == true ? _speedDurationUpgradeMaxIcon : _speedSpawnUpgradeMaxIcon;
+                    statusField = isValue ? _speedDuration : _speedSpawnRate;
+                    upgradePriceField = isValue ? _speedDurationUpgradePrice : _speedSpawnUpgradePrice;
+                    upgradeCoin = isValue ? _speedDurationUpgradeCoin : _speedSpawnUpgradeCoin;
+                    upgradeButton = isValue ? _speedDurationUpgradeButton : _speedSpawnUpgradeButton;
+                    maxIcon = isValue ? _speedDurationUpgradeMaxIcon : _speedSpawnUpgradeMaxIcon;
                     break;
                 case Pickable.PickableType.Invulnerability:
-                    statusField = isValue == true ? _shieldDuration : _shieldSpawnRate;
-                    upgradePriceField = isValue == true ? _shieldDurationUpgradePrice : _shieldSpawnUpgradePrice;
-                    upgradeCoin = isValue == true ? _shieldDurationUpgradeCoin : _shieldSpawnUpgradeCoin;
-                    upgradeButton = isValue == true ? _shieldDuratioinUpgradeButton : _shieldSpawnUpgradeButton;
-                    maxIcon = isValue == true ? _shieldDurationUpgradeMaxIcon : _shieldSpawnUpgradeMaxIcon;
+                    statusField = isValue ? _shieldDuration : _shieldSpawnRate;
+                    upgradePriceField = isValue ? _shieldDurationUpgradePrice : _shieldSpawnUpgradePrice;
+                    upgradeCoin = isValue ? _shieldDurationUpgradeCoin : _shieldSpawnUpgradeCoin;
+                    upgradeButton = isValue ? _shieldDuratioinUpgradeButton : _shieldSpawnUpgradeButton;
+                    maxIcon = isValue ? _shieldDurationUpgradeMaxIcon : _shieldSpawnUpgradeMaxIcon;
                     break;
                 case Pickable.PickableType.Card:
                     statusField = _cardSpawnRate;
@@ -266,14 +266,14 @@ namespace ALNERO.UI
             switch (pickableType)
             {
                 case Pickable.PickableType.Boots:
-                    upgradeButton = isValue == true ? _speedDurationUpgradeButton : _speedSpawnUpgradeButton;
-                    upgradeCoin = isValue == true ?
+                    upgradeButton = isValue ? _speedDurationUpgradeButton : _speedSpawnUpgradeButton;
+                    upgradeCoin = isValue ?
                         _speedDurationUpgradeCoin.GetComponent<Image>() :
                         _speedSpawnUpgradeCoin.GetComponent<Image>();
                     break;
                 case Pickable.PickableType.Invulnerability:
-                    upgradeButton = isValue == true ? _shieldDuratioinUpgradeButton : _shieldSpawnUpgradeButton;
-                    upgradeCoin = isValue == true ?
+                    upgradeButton = isValue ? _shieldDuratioinUpgradeButton : _shieldSpawnUpgradeButton;
+                    upgradeCoin = isValue ?
                         _shieldDurationUpgradeCoin.GetComponent<Image>() :
                         _shieldSpawnUpgradeCoin.GetComponent<Image>();
                     break;
@@ -555,8 +555,8 @@ namespace ALNERO.UI
                 }
             }
 
-            _prevButton.gameObject.SetActive(!(_chosenSkin == 0));
-            _nextButton.gameObject.SetActive(!(_chosenSkin == _allSkins.Length - 1));
+            _prevButton.gameObject.SetActive(_chosenSkin != 0);
+            _nextButton.gameObject.SetActive(_chosenSkin != _allSkins.Length - 1);
         }
 
         /// <summary>
