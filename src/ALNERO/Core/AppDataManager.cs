@@ -260,7 +260,7 @@ namespace ALNERO.Core
             set
             {
                 // The streak wraps at 5, so setting 5 or more stores 0.
-                if (value >= 5)
+                if (value >= Other.Globals.MaxDaysDailyGift)
                 {
                     value = 0;
                 }

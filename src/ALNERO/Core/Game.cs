@@ -97,7 +97,7 @@ namespace ALNERO.Core
 		/// Seconds the SecondChance state lasts before it turns into GameOver if
 		/// OnSecondChanceGiven is not called.
 		/// </summary>
-		private readonly float _secondChanceWaitTime = 2f;
+		private readonly float _secondChanceWaitTime = Globals.SecondChanceWaitTime;
 
 		private ScoreManager _scoreManager = null;
 		private EnemiesManager _enemiesManager;

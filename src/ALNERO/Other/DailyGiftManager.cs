@@ -61,7 +61,7 @@ namespace ALNERO.Other
                 return ts;
             }
             
-            return new TimeSpan(0, 0, 0);
+            return TimeSpan.Zero;
         }
     }
 }

@@ -28,10 +28,10 @@ namespace ALNERO.UI
 
       // The fill drains from 1 to 0 over two seconds of scaled time; after 0.5 s it reads 0.75. It
       // only drives the display and never calls Cancel.
-      while (timer < 2)
+      while (timer < Globals.SecondChanceWaitTime)
       {
         timer += Time.deltaTime;
-        _timerImage.fillAmount = 1 - timer / 2;
+        _timerImage.fillAmount = 1 - timer / Globals.SecondChanceWaitTime;
         yield return new WaitForEndOfFrame();
       }
     }
